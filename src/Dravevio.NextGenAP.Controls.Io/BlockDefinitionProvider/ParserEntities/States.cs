@@ -1,0 +1,41 @@
+#nullable disable
+using System.Collections.Generic;
+using System.IO;
+
+namespace Dravevio.NextGenAP.Controls.Io.BlockDefinitionProvider.ParserEntities;
+
+public class States : ItemList
+{
+    private List<State> items;
+
+    public List<State> Items
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        {
+            return this.items;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        {
+            this.items = value;
+        }
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public override void Parse(BinaryReader reader)
+    {
+        this.ListCount = reader.ReadUInt16();
+        this.ListSize = reader.ReadUInt32();
+        this.Items = new List<State>();
+        for (int index = 0; index < this.ListCount; index++)
+        {
+            State state = new State();
+            state.Parse(reader);
+            this.Items.Add(state);
+        }
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public States()
+    {
+    }
+}

@@ -1,0 +1,30 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO
+{
+    public class String32AppendBinaryWriter : BinaryWriter
+    {
+        public String32AppendBinaryWriter(Stream stream) : base(stream, Encoding.UTF8)
+        {
+        }
+
+        public override void Write(string value)
+        {
+            while (true)
+            {
+                var s = value ?? string.Empty;
+                var blockArray = s.ToCharArray().Select(x => x).ToList();
+
+                while (blockArray.Count % 4 != 0)
+                {
+                    blockArray.Add('\0');
+                }
+
+                this.Write(blockArray.ToArray());
+                break;
+            }
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+
+namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities
+{
+    /// <summary>
+    /// CRC-16 check values, calculated nibble-wise with a lookup table and the seed 0xFFFF.
+    /// </summary>
+    public class CrcGenerator
+    {
+        private uint _crc;
+        private UInt16[] _crcTable;
+
+        public uint Crc { get { return _crc; } }
+
+        public uint GetCrc(UInt16[] data)
+        {
+            if (data == null)
+                throw new ArgumentNullException("data", "can't be null");
+
+            UInt16 result = 0xFFFF;
+            UInt16[] sourceArray = data;
+            for (int i = 0; i < sourceArray.Length; i++)
+            {
+                var item = sourceArray[i];
+
+                result = this.Crc16(item, result);
+            }
+            return result;
+        }
+
+        private UInt16 Crc16(UInt16 newData, UInt16 seed)
+        {
+            byte index;
+
+            // low byte first
+            byte dataSec = (byte)(newData & 0xFF);
+            index = (byte)((dataSec ^ seed) & 0x0F);
+            seed = (UInt16)(_crcTable[index] ^ (seed >> 4));
+            index = (byte)(((byte)(dataSec >> 4) ^ seed) & 0x0F);
+            seed = (UInt16)(_crcTable[index] ^ (seed >> 4));
+
+            // high byte
+            byte dataFirst = (byte)((newData & 0xFF00) >> 8);
+            index = (byte)((dataFirst ^ seed) & 0x0F);
+            seed = (UInt16)(_crcTable[index] ^ (seed >> 4));
+            index = (byte)(((byte)(dataFirst >> 4) ^ seed) & 0x0F);
+            seed = (UInt16)(_crcTable[index] ^ (seed >> 4));
+            return seed;
+        }
+
+        public void WriteToFile(BinaryWriter writer, UInt16[] data)
+        {
+            uint crc = GetCrc(data);
+            writer.Write(crc);
+        }
+
+        public void WriteToFile(BinaryWriter writer, UInt16[] programdata, UInt16[] datasectiondata)
+        {
+            uint crcProgramSection = this.GetCrc(programdata);
+            uint crcAPVariables;
+
+            // datasection is not necessary
+            if (datasectiondata.Length != 0)
+                crcAPVariables = this.GetCrc(datasectiondata);
+            else
+                crcAPVariables = 0;
+
+            writer.Write(((uint)(crcAPVariables << 16)) + crcProgramSection);
+        }
+
+        public void Parse(BinaryReader reader)
+        {
+            _crc = reader.ReadUInt32();
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
+using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities;
+using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
+using Dravevio.NextGenAP.Core.Converters;
+
+namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters
+{
+    public static class MapperHelper
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static IDictionary<IoPlaceholderState, BlockState> CollectConnectionsToInputs(SequenceStateElementState sequenceStepState)
+        {
+            return CollectConnectionsToInputs(sequenceStepState.DiagramHostState);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static IDictionary<IoPlaceholderState, BlockState> CollectConnectionsToInputs(DiagramHostState diagramHostState)
+        {
+            var inputsAndCorrespondingBlock = new Dictionary<IoPlaceholderState, BlockState>();
+            foreach (var connection in diagramHostState.Connections)
+            {
+                var outPlaceholder = GetPlaceHolderStateById(diagramHostState.Blocks, connection.OutputElement);
+                var outPlaceholderType = Type.GetType(outPlaceholder.Type);
+                if (outPlaceholderType == null)
+                {
+                    throw new Exception("Type of IOPlaceholderState not found!");
+                }
+
+                var inPlaceholder = GetPlaceHolderStateById(diagramHostState.Blocks, connection.InputElement);
+                var inPlaceholderType = Type.GetType(inPlaceholder.Type);
+                if (inPlaceholderType == null)
+                {
+                    throw new Exception("Type of IOPlaceholderState not found!");
+                }
+
+                var outBlock = GetBlockStateById(diagramHostState.Blocks, connection.OutputElement);
+                if (outBlock == null)
+                {
+                    throw new Exception("Block with given IoPlaceholderState was not found.");
+                }
+
+                var inBlock = GetBlockStateById(diagramHostState.Blocks, connection.InputElement);
+                if (inBlock == null)
+                {
+                    throw new Exception("Block with given IoPlaceholderState was not found.");
+                }
+
+                if (outPlaceholderType.IsSubclassOf(typeof(BooleanInputPlaceholder)) || outPlaceholderType.IsSubclassOf(typeof(NumericInputPlaceholder)))
+                {
+                    inputsAndCorrespondingBlock.Add(outPlaceholder, inBlock);
+                }
+                else if (inPlaceholderType.IsSubclassOf(typeof(BooleanInputPlaceholder)) || inPlaceholderType.IsSubclassOf(typeof(NumericInputPlaceholder)))
+                {
+                    inputsAndCorrespondingBlock.Add(inPlaceholder, outBlock);
+                }
+            }
+
+            return inputsAndCorrespondingBlock;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static BlockState GetBlockStateById(IEnumerable<BlockState> blockStates, object id)
+        {
+            var placeholderId = (string)id;
+            return blockStates.FirstOrDefault(blockState => blockState.PlaseholderStates.Any(y => y.Id.Equals(placeholderId)));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static IoPlaceholderState GetPlaceHolderStateById(IEnumerable<BlockState> blockStates, object id)
+        {
+            var placeholderId = (string)id;
+            foreach (BlockState blockState in blockStates)
+            {
+                foreach (var plaseholderState in blockState.PlaseholderStates)
+                {
+                    if (plaseholderState.Id.Equals(placeholderId))
+                    {
+                        return plaseholderState;
+                    }
+                }
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Runtime.CompilerServices;
+using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.DataSection;
+using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
+using Dravevio.NextGenAP.Core.Converters;
+
+namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBinary.Sequencing
+{
+    [Export(typeof(IMappingResolver<SequenceHostState, DataSection>))]
+    public class SequenceHostStateToDataSectionMapper : MappingResolver<SequenceHostState, DataSection>
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Map(SequenceHostState sourceInstance, ref DataSection targetInstance)
+        {
+            targetInstance.DataSectionItems = new List<DataSectionItem>();
+
+            var mapper = new Mapper<DiagramHostState, DataSection>();
+            mapper.Map(sourceInstance.BaseProgramStateElement.DiagramHostState, ref targetInstance);
+
+            foreach (var sequenceStateElementState in sourceInstance.SequenceProgramStateElements)
+            {
+                mapper.Map(sequenceStateElementState.DiagramHostState, ref targetInstance);
+            }
+
+            // Set Size of DataSection with overhead
+            targetInstance.Size = ((ushort)CalculateSize(targetInstance));
+
+            var connectedIos = mapper.Properties["ConnectedIos"] as Dictionary<IoState, uint>;
+            Properties.Add("ConnectedIos", connectedIos);
+        }
+
+        private uint CalculateSize(DataSection b)
+        {
+            uint size = (uint)BinaryHelper.GetNumberOf32BitBlocks(b.Size);
+
+            foreach (var x in b.DataSectionItems)
+            {
+                size += x.Size;
+            }
+
+            return size;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Runtime.CompilerServices;
+using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities;
+using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.ProgramSection;
+using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
+using Dravevio.NextGenAP.Core.Converters;
+
+namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBinary.Sequencing
+{
+    [Export(typeof(IMappingResolver<SequenceHostState, ProgramSection>))]
+    public class SequenceHostStateToProgramSectionMapper : MappingResolver<SequenceHostState, ProgramSection>
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Map(SequenceHostState sourceInstance, ref ProgramSection targetInstance)
+        {
+            var connectedIos = Properties["ConnectedIos"] as Dictionary<IoState, uint>;
+            new Mapper<DiagramHostState, ProgramSection> { Properties = { { "ConnectedIos", connectedIos } } }.Map(sourceInstance.BaseProgramStateElement.DiagramHostState, ref targetInstance);
+
+            foreach (var sequenceStateElementState in sourceInstance.SequenceProgramStateElements)
+            {
+                var sequenceStateContainer = new SequenceStateContainer();
+                sequenceStateContainer.ProcessData(sequenceStateElementState, connectedIos);
+                targetInstance.SequenceStateContainers.Add(sequenceStateContainer);
+            }
+
+            // Set Size of Program Section with overhead
+            targetInstance.Size = ((ushort)CalculateSize(targetInstance));
+        }
+
+        private uint CalculateSize(ProgramSection b)
+        {
+            uint size = 0;
+            foreach (var x in b.BlockContainers)
+            {
+                size += x.Size;
+            }
+
+            foreach (SequenceStateContainer d in b.SequenceStateContainers)
+            {
+                size += d.Size;
+            }
+
+            return size;
+        }
+    }
+}
