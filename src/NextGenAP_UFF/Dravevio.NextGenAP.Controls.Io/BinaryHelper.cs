@@ -24,7 +24,7 @@ namespace Dravevio.NextGenAP.Controls.Io
             return size / 4.0F;
         }
 
-        public static float GetNumberOf32BitBlocks(uint value)
+        public static float GetNumberOf32BitBlocks(this uint value)
         {
             var uintLength = GetLength(value);
             return (uintLength / 4.0F);
@@ -44,12 +44,12 @@ namespace Dravevio.NextGenAP.Controls.Io
             return (uint)BitConverter.GetBytes(b).Length;
         }
 
-        public static float Get32BitBlocksInBytes(ushort length32BitBlocks)
+        public static float Get32BitBlocksInBytes(this ushort length32BitBlocks)
         {
             return length32BitBlocks * 4.0F;
         }
 
-        public static float GetNumberOf32BitBlocks(ushort value)
+        public static float GetNumberOf32BitBlocks(this ushort value)
         {
             var ushortLength = GetLength(value);
             return ushortLength / 4.0F;
@@ -64,7 +64,7 @@ namespace Dravevio.NextGenAP.Controls.Io
             return (uint)BitConverter.GetBytes(b).Length;
         }
 
-        public static float Get32BitBlocksInBytes(float length32BitBlocks)
+        public static float Get32BitBlocksInBytes(this float length32BitBlocks)
         {
             return length32BitBlocks * 4.0F;
         }

@@ -155,7 +155,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ElementFactories
                         if (booleanElement != null)
                         {
                             booleanElement.ValueInverter.SelectedItem = booleanElement.ValueInverter.InverterItems.FirstOrDefault(
-                                x => x.ValueType == ValueInverter.ValueInverterType.Digital);
+                                x => x.ValueType == ValueInverter.ValueInverterType.Inverted);
                         }
                     }
 
@@ -345,7 +345,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ElementFactories
             int staticInputs = 0;
             foreach (var inputPinGroup in inputPinGroups)
             {
-                if (inputPinGroup.Type == PinGroup.PinGroupType.Normal)
+                if (inputPinGroup.Type == PinGroup.PinGroupType.Fixed)
                 {
                     staticInputs += inputPinGroup.NPins;
                 }
@@ -375,7 +375,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ElementFactories
                     counter++;
                     if (counter >= placeholders.Count)
                     {
-                        if (groups.Last().Type == PinGroup.PinGroupType.Normal)
+                        if (groups.Last().Type == PinGroup.PinGroupType.Fixed)
                         {
                             placeholders.Last().IoGroup.IoGroupName = groups.Last().Pins.Last().TextData;
                         }
@@ -425,7 +425,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ElementFactories
             int maxVisible = 0;
             foreach (var pinGroup in block.InputPinGroups)
             {
-                if (pinGroup.Type == PinGroup.PinGroupType.Normal)
+                if (pinGroup.Type == PinGroup.PinGroupType.Fixed)
                 {
                     minVisible += (ushort) pinGroup.NPins;
                     maxVisible += (ushort) pinGroup.NPins;

@@ -62,6 +62,16 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 		protected DiagramStateProvider _stateProvider;
 		protected CrcGenerator _crcGenerator;
 
+		/// <summary>
+		///     Name of the mapper property holding the program info.
+		/// </summary>
+		public const string ValueProgramIdentCmd = nameof(ProgramInfo);
+
+		/// <summary>
+		///     Name of the mapper property holding the data section address of each mapped IO element state.
+		/// </summary>
+		public const string ValueIoAddressesNextStart = "MappedIoElements";
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected BinaryProcessor(uint availableMemorySize)
         {

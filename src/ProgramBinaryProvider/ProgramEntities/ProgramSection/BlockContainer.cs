@@ -25,6 +25,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
 
     public ushort BlockId { get; private set; }
 
+    public string Name { get; private set; }
+
     public BlockTypes BlockType { get; private set; }
 
     public uint ExecutionId { get; private set; }
@@ -49,6 +51,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
     {
       Type = ContainerType.Block;
       BlockId = (ushort)block.BlockIdentifier;
+      Name = block.DisplayName;
 
       foreach (var item in block.PlaseholderStates)
       {

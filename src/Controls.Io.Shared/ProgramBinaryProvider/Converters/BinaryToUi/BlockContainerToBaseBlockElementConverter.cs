@@ -69,7 +69,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
                         var ioElement = matchingIoElement.DeepCopy() as BaseBlockIoElement;
                         uiInputPlaceholder.SetIoElement(ioElement);
                         ApplyInverter(inputItem, ioElement);
-                        ProgramSectionHelper.SetComment(ioElement, commentSection, targetInstance, sourceInstance.ExecutionId);
+                        NetwayGeneration.NameBehavior.SetIoNameOnLoad(ioElement, commentSection, targetInstance, sourceInstance.ExecutionId);
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
 
                         uiInputPlaceholder.SetIoElement(ioElement);
                         ApplyInverter(inputItem, ioElement);
-                        ProgramSectionHelper.SetComment(ioElement, commentSection, targetInstance, sourceInstance.ExecutionId);
+                        NetwayGeneration.NameBehavior.SetIoNameOnLoad(ioElement, commentSection, targetInstance, sourceInstance.ExecutionId);
                     }
                 }
                 else if (inputItem.Connection == ConnectionType.Constant)
@@ -154,7 +154,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
 
                     uiInputPlaceholder.SetIoElement(ioElement);
                     ApplyInverter(inputItem, ioElement);
-                    ProgramSectionHelper.SetComment(ioElement, commentSection, targetInstance, sourceInstance.ExecutionId);
+                    NetwayGeneration.NameBehavior.SetIoNameOnLoad(ioElement, commentSection, targetInstance, sourceInstance.ExecutionId);
                 }
 
                 if (inputItem.Connection == ConnectionType.History)
@@ -222,7 +222,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
         {
             if (((ProgramSection.InputItem)inputItem).Type == ProgramSection.InputItem.InputType.InvertedBoolean)
             {
-                ((ValueInverter)((BooleanIoElement)ioElement).ValueInverter).SelectedItem = ((ValueInverter)((BooleanIoElement)ioElement).ValueInverter).InverterItems.First(x => x.ValueType == ValueInverter.ValueInverterType.Inverter);
+                ((ValueInverter)((BooleanIoElement)ioElement).ValueInverter).SelectedItem = ((ValueInverter)((BooleanIoElement)ioElement).ValueInverter).InverterItems.First(x => x.ValueType == ValueInverter.ValueInverterType.Inverted);
             }
         }
     }

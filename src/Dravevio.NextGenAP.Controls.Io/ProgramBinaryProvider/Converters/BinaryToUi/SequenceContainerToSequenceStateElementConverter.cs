@@ -45,6 +45,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
             blockResolver.Properties.Add(DiagramOutputDataSectionKey, Properties[DiagramOutputDataSectionKey]);
             blockResolver.Properties.Add(DataSectionKey, Properties[DataSectionKey]);
             blockResolver.Properties.Add(CommentSectionKey, Properties[CommentSectionKey]);
+            blockResolver.Properties.Add(BlockFactoryConstants.InputIoElementTemplatesName, Properties[BlockFactoryConstants.InputIoElementTemplatesName]);
             var commentSection = Properties[CommentSectionKey] as CommentSection;
 
             var binaryToBlockMap = new Dictionary<BlockContainer, BlockElement>();
@@ -98,7 +99,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
                     {
                         var diagramOutputControl = baseDiagramOutputControl.DeepCopy() as BaseDiagramOutputElement;
                         blockElement.AddDiagramOutput(diagramOutputControl);
-                        diagramOutputControl.AddComment(commentSection, blockElement, container.ExecutionId);
+                        NetwayGeneration.NameBehavior.SetIoNameOnLoad(diagramOutputControl, commentSection, blockElement, container.ExecutionId);
                         continue;
                     }
 
@@ -126,7 +127,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
                         parameterDiagramOutputControl.ShortName = parameterDiagramOutputControl.FormattedParameterAddress;
                         blockElement.AddDiagramOutput(parameterDiagramOutputControl);
                         parameterDiagramOutputControl.UpdateAddressViewer();
-                        parameterDiagramOutputControl.AddComment(commentSection, blockElement, container.ExecutionId);
+                        NetwayGeneration.NameBehavior.SetIoNameOnLoad(parameterDiagramOutputControl, commentSection, blockElement, container.ExecutionId);
                     }
                     else if (parameter == null && diagramOutputItem.IdOrAddress >= 0x20000001 && diagramOutputItem.IdOrAddress <= 0x2fffffff)
                     {
@@ -146,7 +147,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
                 }
             }
 
-            targetInstance.AddComment(commentSection);
+            NetwayGeneration.NameBehavior.SetSeqStateCommentsOnLoad(targetInstance, commentSection);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

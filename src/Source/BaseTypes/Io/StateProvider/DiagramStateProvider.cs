@@ -17,7 +17,6 @@ using Dravevio.NextGenAP.Core.Io;
 using Dravevio.NextGenAP.Controls.Models.ConnectionFactory;
 using Dravevio.NextGenAP.Controls.ConnectionElements;
 using Dravevio.NextGenAP.Core.Models.Pathfinding;
-using Dravevio.NextGenAP.Core.BaseClasses;
 using System.Windows;
 using System.Runtime.CompilerServices;
 using Dravevio.NextGenAP.Controls.Models;

@@ -11,6 +11,11 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters
 {
     public static class MapperHelper
     {
+        /// <summary>
+        /// Name of the mapper property holding the data section address of each mapped IO element state.
+        /// </summary>
+        public const string IoStatesWithId = BinaryProcessor.ValueIoAddressesNextStart;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IDictionary<IoPlaceholderState, BlockState> CollectConnectionsToInputs(SequenceStateElementState sequenceStepState)
         {

@@ -1,4 +1,3 @@
-using Dravevio.NextGenAP.Core.Common.Runtime.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.IO;

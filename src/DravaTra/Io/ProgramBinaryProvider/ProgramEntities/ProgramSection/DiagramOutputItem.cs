@@ -9,6 +9,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
   {
     public uint IdOrAddress { get; private set; }
     public string CommentText { get; set; }
+    public string Name { get; private set; }
 
     public bool ProcessData(IoState diagramOutputState, uint id)
     {
@@ -22,6 +23,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
       }
 
       IdOrAddress = id;
+      Name = diagramOutputState.DisplayName;
       CommentText =
         string.Format(Resources.Multimedia.verbalComment_DrawReferenceTo,
           diagramOutputState.LabelHeader ?? string.Empty, diagramOutputState.LabelContent ?? string.Empty);

@@ -26,8 +26,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
             // Set Size of DataSection with overhead
             targetInstance.Size = ((ushort)CalculateSize(targetInstance));
 
-            var connectedIos = mapper.Properties["ConnectedIos"] as Dictionary<IoState, uint>;
-            Properties.Add("ConnectedIos", connectedIos);
+            var connectedIos = mapper.Properties[BinaryProcessor.ValueIoAddressesNextStart] as Dictionary<IoState, uint>;
+            Properties.Add(BinaryProcessor.ValueIoAddressesNextStart, connectedIos);
         }
 
         private uint CalculateSize(DataSection b)

@@ -14,8 +14,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Map(SequenceHostState sourceInstance, ref ProgramSection targetInstance)
         {
-            var connectedIos = Properties["ConnectedIos"] as Dictionary<IoState, uint>;
-            new Mapper<DiagramHostState, ProgramSection> { Properties = { { "ConnectedIos", connectedIos } } }.Map(sourceInstance.BaseProgramStateElement.DiagramHostState, ref targetInstance);
+            var connectedIos = Properties[BinaryProcessor.ValueIoAddressesNextStart] as Dictionary<IoState, uint>;
+            new Mapper<DiagramHostState, ProgramSection> { Properties = { { MapperHelper.IoStatesWithId, connectedIos } } }.Map(sourceInstance.BaseProgramStateElement.DiagramHostState, ref targetInstance);
 
             foreach (var sequenceStateElementState in sourceInstance.SequenceProgramStateElements)
             {
