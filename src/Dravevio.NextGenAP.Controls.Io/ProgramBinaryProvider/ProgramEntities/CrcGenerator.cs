@@ -9,7 +9,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities
     public class CrcGenerator
     {
         private uint _crc;
-        private UInt16[] _crcTable;
+        private UInt16[] _crcTable = { 0x0000, 0xCC01, 0xD801, 0x1400, 0xF001, 0x3C00, 0x2800, 0xE401, 0xA001, 0x6C00, 0x7800, 0xB401, 0x5000, 0x9C01, 0x8801, 0x4400 }; // reflected polynomial 0xA001
 
         public uint Crc { get { return _crc; } }
 

@@ -75,7 +75,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.C
 
 		public override void Parse(BinaryReader reader)
 		{
-			base.Parse(reader);
 			Version = reader.ReadUInt32();
 			Format = reader.ReadUInt32();
 			Comments = new List<Comment>();

@@ -47,7 +47,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.D
         private void SetValue(double db)
         {
             string separator = CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
-            string strVal = db.ToString("R", CultureInfo.CurrentUICulture).TrimEnd(new char[1] { '0' });
+            string strVal = db.ToString("R", CultureInfo.CurrentUICulture);
+            if (strVal.Contains(separator)) strVal = strVal.TrimEnd(new char[1] { '0' });
 
             int dotIndex = strVal.IndexOf(separator, StringComparison.CurrentCulture);
             int floatingPointSize = 0;
