@@ -6,7 +6,10 @@ using Dravevio.NextGenAP.Controls.Hosts;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.BooleanIoElements;
 using Dravevio.NextGenAP.Controls.IOElements.BlockIoElements.DoubleIoElements;
+using Dravevio.NextGenAP.Controls.ConnectionElements;
+using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.BooleanDiagramOutputs;
 using Dravevio.NextGenAP.Controls.IOElements.DiagramOutputs.NumericDiagramOutputs;
+using Dravevio.NextGenAP.Controls.SequenceElements;
 using static Dravevio.NextGenAP.Controls.Abstract.Primitives.ValueInverter;
 
 /// <summary>
@@ -84,6 +87,35 @@ internal static class Diagrams
         host.Items.Add(first);
         host.Items.Add(second);
         host.AddConnection(first.OutputPlaceholder, connected);
+        return host;
+    }
+}
+
+/// <summary>
+/// Sequence programs built with the editor stand-ins.
+/// </summary>
+internal static class Sequences
+{
+    /// <summary>
+    /// A base program and two states; the first state's block switches to the second state.
+    /// </summary>
+    public static SequenceHost BaseProgramAndTwoStates()
+    {
+        var host = new SequenceHost { BaseProgramSequenceState = new SequenceStateElement { DisplayName = "Base", Order = 0 } };
+        Diagrams.TwoBlocks(host.BaseProgramSequenceState.DiagramHost);
+
+        var first = new SequenceStateElement { DisplayName = "Filling", Order = 1, X = 100, Y = 50 };
+        var block = Diagrams.Block(BlockType.Boolean, 10, 3, Diagrams.Input<DigitalInputPlaceholder>(Diagrams.DriveInput()));
+        block.AddStateTransitionOutput(new StateTransitionDiagramOutput { Order = 2 });
+        first.DiagramHost.Items.Add(block);
+
+        var second = new SequenceStateElement { DisplayName = "Draining", Order = 2, X = 300, Y = 50 };
+        Diagrams.TwoBlocks(second.DiagramHost, 4);
+
+        host.Items.Add(first);
+        host.Items.Add(second);
+        host.Items.Add(new SequenceHostConnectionElement(host.ConnectionFactory, first, second));
+        host.ActiveSequenceState = second;
         return host;
     }
 }
