@@ -41,7 +41,7 @@ public class DiagramBinaryTests
                 (InputItem.InputType.InvertedBoolean, ConnectionType.Constant, 0x10000001u),
                 (InputItem.InputType.Numeric, ConnectionType.Constant, 0x10000002u),
                 (InputItem.InputType.Numeric, ConnectionType.Parameter, 0x10000003u),
-                (InputItem.InputType.Boolean, ConnectionType.OutputOfBlock, 1u)
+                (InputItem.InputType.InvertedBoolean, ConnectionType.OutputOfBlock, 1u)
             },
             blocks.SelectMany(x => x.InputItems).Select(x => (x.Type, x.Connection, x.IdOrValueOrAddr)));
         Assert.Equal(0x10000004u, blocks[1].DiagramOutputItems.Single().IdOrAddress);
@@ -66,6 +66,14 @@ public class DiagramBinaryTests
         Assert.Equal(calculated, parser.GetCrcFromFile());
         var info = parser.ProgramInfo;
         Assert.Equal(engineVersion == 0x01000000u ? 2048 : (info.Size + info.ProgramSectionSize + info.DataSectionSize) * 4 + 4, generator.SizeInBytes);
+    }
+
+    [Fact]
+    public void CalculatesTheCrc16OfModbus()
+    {
+        var data = System.Text.Encoding.ASCII.GetBytes("12345678");
+        var words = Enumerable.Range(0, 4).Select(i => System.BitConverter.ToUInt16(data, 2 * i)).ToArray();
+        Assert.Equal(0x37DDu, new CrcGenerator().GetCrc(words));
     }
 
     [Theory]

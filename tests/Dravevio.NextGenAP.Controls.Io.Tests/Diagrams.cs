@@ -65,7 +65,7 @@ internal static class Diagrams
 
     /// <summary>
     /// A boolean block (drive input, inverted boolean constant) whose output feeds a numeric block
-    /// (numeric constant, parameter, the connection) with a parameter diagram output.
+    /// (numeric constant, parameter, the inverted connection) with a parameter diagram output.
     /// </summary>
     public static DiagramHost TwoBlocks(DiagramHost host = null, uint firstExecutionId = 1)
     {
@@ -87,6 +87,8 @@ internal static class Diagrams
         host.Items.Add(first);
         host.Items.Add(second);
         host.AddConnection(first.OutputPlaceholder, connected);
+        var inverter = ((BooleanIoElement)connected.IoElement).ValueInverter;
+        inverter.SelectedItem = inverter.InverterItems.First(x => x.ValueType == ValueInverterType.Inverted);
         return host;
     }
 }
