@@ -94,4 +94,21 @@ public class BinaryToUiTests
         var output = Assert.IsType<ParameterNumericDiagramOutput>(((BaseBlockIoElement)blocks[1].OutputPlaceholder.IoElement).DiagramOutputPlaceholder.IoElement);
         Assert.Equal((Diagrams.OutputParameterAddress, "Out", "torque"), (output.ParameterAddress, output.LabelHeader, output.LabelContent));
     }
+
+    [Fact]
+    public void RefusesBlocksWithoutTemplateAndInputsWithoutDataSection()
+    {
+        var parser = new ProgramBinaryParser();
+        parser.ReadStream(new MemoryStream(new ProgramBinaryGenerator().WriteToBinaryArray(Sequences.BaseProgramAndTwoStates())));
+        var container = parser.ProgramSection.SequenceStateContainers[1];
+        var state = new SequenceStateElement();
+
+        var mapper = MapperWithTemplates(parser);
+        mapper.Properties[Keys.DataSectionKey] = null;
+        Assert.Equal("Data section not found", Assert.Throws<System.Exception>(() => mapper.Map(container, ref state)).Message);
+
+        mapper = MapperWithTemplates(parser);
+        mapper.Properties[Keys.BlockElementCollectionKey] = new BlockElement[0];
+        Assert.Equal("BlockId 10 could not be found", Assert.Throws<System.ArgumentException>(() => mapper.Map(container, ref state)).Message);
+    }
 }

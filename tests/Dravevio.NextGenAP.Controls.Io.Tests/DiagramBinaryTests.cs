@@ -69,6 +69,17 @@ public class DiagramBinaryTests
     }
 
     [Fact]
+    public void RefusesEmptyMissingAndForeignBinaries()
+    {
+        var parser = new ProgramBinaryParser();
+        Assert.Throws<FileFormatException>(() => parser.ReadStream(new MemoryStream()));
+        Assert.Throws<FileNotFoundException>(() => parser.ReadFile(Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".mod")));
+        var binary = new ProgramBinaryGenerator().WriteToBinaryArray(Diagrams.TwoBlocks());
+        binary[4] = (byte)ContainerType.Block;
+        Assert.Equal("The container is not a program info container.", Assert.Throws<System.Exception>(() => parser.ReadStream(new MemoryStream(binary))).Message);
+    }
+
+    [Fact]
     public void CalculatesTheCrc16OfModbus()
     {
         var data = System.Text.Encoding.ASCII.GetBytes("12345678");

@@ -75,6 +75,17 @@ public class StateTests
         Assert.Equal(Xml(state), Xml(provider.GetSequenceHostState(restored)));
     }
 
+    [Fact]
+    public void RefusesAStateWithAnUnknownBlockType()
+    {
+        var provider = new DiagramStateProvider();
+        var state = provider.GetSequenceHostState(Sequences.BaseProgramAndTwoStates());
+        state.SequenceProgramStateElements[0].DiagramHostState.Blocks[0].Type = "Unknown.Block";
+
+        var error = Assert.Throws<System.Exception>(() => provider.RestoreFromState(state, out _, out _, new BaseConnectionFactory(), out _));
+        Assert.Equal("Block Type: Unknown.Block could not be created.", error.Message);
+    }
+
     /// <summary>
     /// The state as XML, without what a restore creates anew: the host's and the connections' ids and the host's points.
     /// </summary>
