@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Linq;
 
 namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO
 {
@@ -30,14 +28,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO
         public override ushort ReadUInt16()
         {
             return BinaryHelper.InvertBytes(base.ReadUInt16());
-        }
-
-        /// <summary>
-        /// Reads a 4-byte floating-point value stored in little endian order.
-        /// </summary>
-        public override float ReadSingle()
-        {
-            return BitConverter.ToSingle(ReadBytes(4).Reverse().ToArray(), 0);
         }
     }
 }
