@@ -69,6 +69,23 @@ public class DiagramBinaryTests
     }
 
     [Fact]
+    public void KeepsTheDescriptionAndLabelsWithUmlauts()
+    {
+        var host = Diagrams.TwoBlocks();
+        ((BlockElement)host.Items[0]).InputPlaceholders[0].IoElement.LabelContent = "Knopf grün";
+        var generator = new ProgramBinaryGenerator();
+        generator.ProgramInfo.EngineVersion = 0x02000000;
+        generator.ProgramInfo.DescText = "Füllstand";
+
+        var parser = ReadBack(generator.WriteToBinaryArray(host));
+
+        Assert.Equal("Füllstand", parser.ProgramInfo.DescText);
+        Assert.Contains(parser.CommentSection.CommentContainer.Comments, x => x.ExecutionId == 1 && x.PinNumber == 1 && x.Text == "Start|Knopf grün");
+        Assert.Equal(2, parser.ExtraSection.ExtraContainer.ExtraBlocksData.Count);
+        Assert.Equal(parser.GetCalculatedCrcs(0x02000000), parser.GetCrcFromFile());
+    }
+
+    [Fact]
     public void RefusesEmptyMissingAndForeignBinaries()
     {
         var parser = new ProgramBinaryParser();

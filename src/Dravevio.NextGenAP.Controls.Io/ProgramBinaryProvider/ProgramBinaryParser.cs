@@ -46,7 +46,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
         /// </summary>
         public void ReadStream(Stream stream)
         {
-            using (var reader = BitConverter.IsLittleEndian ? new BinaryReader(stream) : new LittleEndianBinaryReader(stream))
+            using (var reader = BitConverter.IsLittleEndian ? new BinaryReader(stream, System.Text.Encoding.GetEncoding(28591)) : new LittleEndianBinaryReader(stream))
             {
                 if (reader.BaseStream.Length == 0)
                     throw new FileFormatException("The File is not in an Module format");

@@ -10,7 +10,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO
         /// <summary>
         /// Creates a little endian binary reader to read data from the specified stream.
         /// </summary>
-        public LittleEndianBinaryReader(Stream stream) : base(stream)
+        public LittleEndianBinaryReader(Stream stream) : base(stream, System.Text.Encoding.GetEncoding(28591))
         {
         }
 

@@ -6,7 +6,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO
 {
     public class String32AppendBinaryWriter : BinaryWriter
     {
-        public String32AppendBinaryWriter(Stream stream) : base(stream, Encoding.UTF8)
+        public String32AppendBinaryWriter(Stream stream) : base(stream, Encoding.GetEncoding(28591))
         {
         }
 
