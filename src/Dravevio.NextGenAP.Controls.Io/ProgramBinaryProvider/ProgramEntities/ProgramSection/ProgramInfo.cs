@@ -226,9 +226,9 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
 				Size = reader.ReadUInt16();
 				TypeInt = (ContainerType)reader.ReadUInt16();
 			}
-			if (TypeInt != 0)
+			if (TypeInt != ContainerType.ProgramInfo)
 			{
-				throw new System.Exception((string)jj7cQEVKIT4cqBsVWx.YGXXQdeNG56VeXJSHR.hoTiY4typj(1056));
+				throw new System.Exception(Resources.Messages.GetString(1056));
 			}
 			UserVersion = reader.ReadUInt32();
 			EngineVersion = reader.ReadUInt32();
@@ -256,8 +256,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
 			}
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			DescText = stringBuilder.Append(reader.ReadChars(DescLen)).ToString();
-			int num = (int)BinaryHelper.Get32BitBlocksInBytes((ushort)BinaryHelper.GetNumberOf32BitBlocks(DescText));
-			stringBuilder.Append(reader.ReadChars(num - DescLen));
+			int sizeOfTextCeiling32BitBlocks = (int)BinaryHelper.Get32BitBlocksInBytes((ushort)BinaryHelper.GetNumberOf32BitBlocks(DescText));
+			stringBuilder.Append(reader.ReadChars(sizeOfTextCeiling32BitBlocks - DescLen));
 		}
 	}
 }
