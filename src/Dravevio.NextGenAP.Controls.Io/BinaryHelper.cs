@@ -39,9 +39,9 @@ namespace Dravevio.NextGenAP.Controls.Io
 
         #region UShort Methods
 
-        private static uint GetLength(ushort b)
+        private static uint GetLength(ushort value)
         {
-            return (uint)BitConverter.GetBytes(b).Length;
+            return (uint)BitConverter.GetBytes(value).Length;
         }
 
         public static float Get32BitBlocksInBytes(this ushort length32BitBlocks)
@@ -59,9 +59,9 @@ namespace Dravevio.NextGenAP.Controls.Io
 
         #region Float Methods
 
-        private static uint GetLength(float b)
+        private static uint GetLength(float value)
         {
-            return (uint)BitConverter.GetBytes(b).Length;
+            return (uint)BitConverter.GetBytes(value).Length;
         }
 
         public static float Get32BitBlocksInBytes(this float length32BitBlocks)
@@ -78,14 +78,14 @@ namespace Dravevio.NextGenAP.Controls.Io
         #endregion
 
         #region String Methods
-        private static uint GetLength(object b)
+        private static uint GetLength(object value)
         {
-            if (b == null)
+            if (value == null)
             {
                 return 0;
             }
 
-            return (uint)Encoding.ASCII.GetBytes((string)b).Length;
+            return (uint)Encoding.ASCII.GetBytes((string)value).Length;
         }
 
         public static float GetNumberOf32BitBlocks(string value)

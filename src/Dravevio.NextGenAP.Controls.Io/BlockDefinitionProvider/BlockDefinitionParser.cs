@@ -124,9 +124,9 @@ namespace Dravevio.NextGenAP.Controls.Io.BlockDefinitionProvider
             return uncompressedPayload;
         }
 
-        private byte[] GetUnpackedUffSection(Stream b)
+        private byte[] GetUnpackedUffSection(Stream stream)
         {
-            foreach (var section in new UffContainer().DeSerialize(b, true))
+            foreach (var section in new UffContainer().DeSerialize(stream, true))
             {
                 if (section is UffEndAndNonUffData uffSectionWithCompressableArray)
                 {
@@ -151,9 +151,9 @@ namespace Dravevio.NextGenAP.Controls.Io.BlockDefinitionProvider
             return null;
         }
 
-        private void InternalParse(Stream b)
+        private void InternalParse(Stream source)
         {
-            using (var stream = new BinaryReader(b))
+            using (var stream = new BinaryReader(source))
             {
                 if (stream.BaseStream.Length == 0)
                 {

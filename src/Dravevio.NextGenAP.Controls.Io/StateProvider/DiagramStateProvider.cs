@@ -145,35 +145,35 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Gets the state of the block.
         /// </summary>
-        /// <param name="b">The block element.</param>
+        /// <param name="block">The block element.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        BlockState GetBlockState(BlockElement b)
+        BlockState GetBlockState(BlockElement block)
         {
             var blockState = new BlockState
             {
-                Id = b.Id.ToString(),
-                BlockIdentifier = b.BlockIdentifier,
-                Order = b.Order,
-                ExecutionId = b.ExecutionId,
-                DisplayName = b.DisplayName,
-                ShortName = b.ShortName,
-                Type = b.GetType().ToString(),
-                X = b.X,
-                Y = b.Y,
-                IsExtendable = b.IsExtendable,
-                MaxVisibleInputCount = b.MaxVisibleInputCount,
-                MinVisibleInputCount = b.MinVisibleInputCount,
-                BlockType = b.BlockType
+                Id = block.Id.ToString(),
+                BlockIdentifier = block.BlockIdentifier,
+                Order = block.Order,
+                ExecutionId = block.ExecutionId,
+                DisplayName = block.DisplayName,
+                ShortName = block.ShortName,
+                Type = block.GetType().ToString(),
+                X = block.X,
+                Y = block.Y,
+                IsExtendable = block.IsExtendable,
+                MaxVisibleInputCount = block.MaxVisibleInputCount,
+                MinVisibleInputCount = block.MinVisibleInputCount,
+                BlockType = block.BlockType
             };
 
             var allInputs = new List<BlockIoPlaceholder>();
-            allInputs.AddRange(b.InputPlaceholders);
-            allInputs.Add(b.OutputPlaceholder);
-            allInputs.AddRange(b.GetAdditionalOutputs());
+            allInputs.AddRange(block.InputPlaceholders);
+            allInputs.Add(block.OutputPlaceholder);
+            allInputs.AddRange(block.GetAdditionalOutputs());
 
 
             // add all additive input groups
-            foreach (var additiveInputGroup in b.ExtensionHandle.AdditiveInputGroups)
+            foreach (var additiveInputGroup in block.ExtensionHandle.AdditiveInputGroups)
             {
                 var extensionHandleState = new BlockState.InputGroupState();
 
@@ -190,10 +190,10 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
                 blockState.AdditiveInputGroups.Add(extensionHandleState);
             }
 
-            blockState.NextAdditiveInputGroup = b.ExtensionHandle.NextAdditiveInputGroup;
-            blockState.NextAdditiveInputInOnlyInputGroup = b.ExtensionHandle.NextAdditiveInputInOnlyInputGroup;
+            blockState.NextAdditiveInputGroup = block.ExtensionHandle.NextAdditiveInputGroup;
+            blockState.NextAdditiveInputInOnlyInputGroup = block.ExtensionHandle.NextAdditiveInputInOnlyInputGroup;
             blockState.DestinationIndexForNextAdditiveInputGroup =
-                b.ExtensionHandle.DestinationIndexForNextAdditiveInputGroup;
+                block.ExtensionHandle.DestinationIndexForNextAdditiveInputGroup;
 
             
             foreach (var blockIoPlaceholder in allInputs)
@@ -207,27 +207,27 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Gets the state of the connection.
         /// </summary>
-        /// <param name="b">The connection element.</param>
+        /// <param name="connection">The connection element.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        ConnectionState GetConnectionState(BaseConnectionElement b)
+        ConnectionState GetConnectionState(BaseConnectionElement connection)
         {
             var conState = new ConnectionState
             {
-                Id = b.Id.ToString(),
-                OutputElement = b.OutputElement.Id.ToString(),
-                InputElement = b.InputElement.Id.ToString()
+                Id = connection.Id.ToString(),
+                OutputElement = connection.OutputElement.Id.ToString(),
+                InputElement = connection.InputElement.Id.ToString()
             };
 
-            if (b.Path != null)
+            if (connection.Path != null)
             {
-                conState.IsFound = b.Path.IsFound;
+                conState.IsFound = connection.Path.IsFound;
 
-                b.Path.AllPoints.ForEach(x => conState.AllPoints.Add(GetConnectionPoint(x.X, x.Y)));
-                b.Path.PathPoints.ForEach(x => conState.PathPoints.Add(GetConnectionPoint(x.X, x.Y)));
-                b.Path.MergedPoints.ForEach(x => conState.MergedPoints.Add(GetConnectionPoint(x.X, x.Y)));
+                connection.Path.AllPoints.ForEach(x => conState.AllPoints.Add(GetConnectionPoint(x.X, x.Y)));
+                connection.Path.PathPoints.ForEach(x => conState.PathPoints.Add(GetConnectionPoint(x.X, x.Y)));
+                connection.Path.MergedPoints.ForEach(x => conState.MergedPoints.Add(GetConnectionPoint(x.X, x.Y)));
             }
 
-            foreach (var crossingInfo in b.CrossingInfos)
+            foreach (var crossingInfo in connection.CrossingInfos)
             {
                 var cInfo = new CrossingInfoState();
                 cInfo.Directions = (int)crossingInfo.Value;
@@ -277,52 +277,52 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Gets the state of the io.
         /// </summary>
-        /// <param name="b">The b.</param>
+        /// <param name="ioElement">The io element.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        IoState GetIoState(BaseIoElement b)
+        IoState GetIoState(BaseIoElement ioElement)
         {
             var ioState = new IoState
             {
-                DisplayName = b.DisplayName,
-                ShortName = b.ShortName,
-                Id = b.Id.ToString(),
-                Type = b.GetType().ToString(),
-                X = b.X,
-                Y = b.Y,
-                IoElementIdentifier = b.IoElementIdentifier,
-                ParameterAddressType = b.ParameterAddressType,
-                ParameterAddress = b.ParameterAddress,
-                FormattedParameterAddress = b.FormattedParameterAddress,
-                PinInitValue = b.PinInitValue
+                DisplayName = ioElement.DisplayName,
+                ShortName = ioElement.ShortName,
+                Id = ioElement.Id.ToString(),
+                Type = ioElement.GetType().ToString(),
+                X = ioElement.X,
+                Y = ioElement.Y,
+                IoElementIdentifier = ioElement.IoElementIdentifier,
+                ParameterAddressType = ioElement.ParameterAddressType,
+                ParameterAddress = ioElement.ParameterAddress,
+                FormattedParameterAddress = ioElement.FormattedParameterAddress,
+                PinInitValue = ioElement.PinInitValue
             };
 
-            if (b.GetValue() != null)
+            if (ioElement.GetValue() != null)
             {
-                ioState.Value = b.GetStringValue();
+                ioState.Value = ioElement.GetStringValue();
             }
 
-            BooleanIoElement boolEl = b as BooleanIoElement;
+            BooleanIoElement boolEl = ioElement as BooleanIoElement;
 
             if (boolEl?.ValueInverter != null)
             {
                 ioState.ValueInverterType = (int)((ValueInverter)boolEl.ValueInverter).SelectedItem.ValueType;
             }
 
-            ioState.HasLabel = b.HasLabel;
+            ioState.HasLabel = ioElement.HasLabel;
 
-            if (!string.IsNullOrWhiteSpace(b.LabelHeader))
+            if (!string.IsNullOrWhiteSpace(ioElement.LabelHeader))
             {
-                ioState.LabelHeader = b.LabelHeader;
+                ioState.LabelHeader = ioElement.LabelHeader;
             }
 
-            if (!string.IsNullOrWhiteSpace(b.LabelContent))
+            if (!string.IsNullOrWhiteSpace(ioElement.LabelContent))
             {
-                ioState.LabelContent = b.LabelContent;
+                ioState.LabelContent = ioElement.LabelContent;
             }
 
-            if (((BaseBlockIoElement)b).DiagramOutputPlaceholder != null)
+            if (((BaseBlockIoElement)ioElement).DiagramOutputPlaceholder != null)
             {
-                AddDiagramPlaceholderState(b, ioState);
+                AddDiagramPlaceholderState(ioElement, ioState);
             }
 
             return ioState;
@@ -331,12 +331,12 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Adds the state of the diagram output placeholder of the io element.
         /// </summary>
-        /// <param name="b">The io element.</param>
-        /// <param name="o">The io state.</param>
+        /// <param name="ioElement">The io element.</param>
+        /// <param name="ioState">The io state.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddDiagramPlaceholderState(BaseIoElement b, IoState o)
+        void AddDiagramPlaceholderState(BaseIoElement ioElement, IoState ioState)
         {
-            var placeholder = ((BaseBlockIoElement)b).DiagramOutputPlaceholder;
+            var placeholder = ((BaseBlockIoElement)ioElement).DiagramOutputPlaceholder;
 
             var placeholderState = new IoPlaceholderState
             {
@@ -351,50 +351,50 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
                 AddDiagramIoState(placeholder.IoElement, placeholderState);
             }
 
-            o.DiagramPlaceholderState = placeholderState;
+            ioState.DiagramPlaceholderState = placeholderState;
         }
 
         /// <summary>
         /// Adds the state of the io element of a diagram output placeholder.
         /// </summary>
-        /// <param name="b">The io element.</param>
-        /// <param name="o">The placeholder state.</param>
+        /// <param name="ioElement">The io element.</param>
+        /// <param name="placeholderState">The placeholder state.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddDiagramIoState(BaseIoElement b, IoPlaceholderState o)
+        void AddDiagramIoState(BaseIoElement ioElement, IoPlaceholderState placeholderState)
         {
             var ioState = new IoState
             {
-                DisplayName = b.DisplayName,
-                ShortName = b.ShortName,
-                Id = b.Id.ToString(),
-                Type = b.GetType().ToString(),
-                IoElementIdentifier = b.IoElementIdentifier,
-                ParameterAddressType = b.ParameterAddressType,
-                ParameterAddress = b.ParameterAddress,
-                FormattedParameterAddress = b.FormattedParameterAddress,
-                PinInitValue = b.PinInitValue,
-                X = b.X,
-                Y = b.Y,
-                Order = (uint)(b.Order >= 0 ? b.Order : 0)
+                DisplayName = ioElement.DisplayName,
+                ShortName = ioElement.ShortName,
+                Id = ioElement.Id.ToString(),
+                Type = ioElement.GetType().ToString(),
+                IoElementIdentifier = ioElement.IoElementIdentifier,
+                ParameterAddressType = ioElement.ParameterAddressType,
+                ParameterAddress = ioElement.ParameterAddress,
+                FormattedParameterAddress = ioElement.FormattedParameterAddress,
+                PinInitValue = ioElement.PinInitValue,
+                X = ioElement.X,
+                Y = ioElement.Y,
+                Order = (uint)(ioElement.Order >= 0 ? ioElement.Order : 0)
             };
 
-            o.IoElementState = ioState;
+            placeholderState.IoElementState = ioState;
 
-            if (b.GetValue() != null)
+            if (ioElement.GetValue() != null)
             {
-                ioState.Value = b.GetStringValue();
+                ioState.Value = ioElement.GetStringValue();
             }
 
-            ioState.HasLabel = b.HasLabel;
+            ioState.HasLabel = ioElement.HasLabel;
 
-            if (!string.IsNullOrWhiteSpace(b.LabelHeader))
+            if (!string.IsNullOrWhiteSpace(ioElement.LabelHeader))
             {
-                ioState.LabelHeader = b.LabelHeader;
+                ioState.LabelHeader = ioElement.LabelHeader;
             }
 
-            if (!string.IsNullOrWhiteSpace(b.LabelContent))
+            if (!string.IsNullOrWhiteSpace(ioElement.LabelContent))
             {
-                ioState.LabelContent = b.LabelContent;
+                ioState.LabelContent = ioElement.LabelContent;
             }
         }
         #endregion
@@ -491,70 +491,70 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Restores the diagram host of the sequence state element.
         /// </summary>
-        /// <param name="b">The sequence state element state.</param>
-        /// <param name="o">The sequence state element.</param>
+        /// <param name="sequenceStateElementState">The sequence state element state.</param>
+        /// <param name="sequenceStateElement">The sequence state element.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void RestoreDiagramHost(SequenceStateElementState b, SequenceStateElement o)
+        void RestoreDiagramHost(SequenceStateElementState sequenceStateElementState, SequenceStateElement sequenceStateElement)
         {
-            o.DiagramHost = new DiagramHost();
+            sequenceStateElement.DiagramHost = new DiagramHost();
 
-            foreach (var blockState in b.DiagramHostState.Blocks)
+            foreach (var blockState in sequenceStateElementState.DiagramHostState.Blocks)
             {
-                AddBlockState(blockState, o.DiagramHost);
+                AddBlockState(blockState, sequenceStateElement.DiagramHost);
             }
 
-            foreach (var conState in b.DiagramHostState.Connections)
+            foreach (var conState in sequenceStateElementState.DiagramHostState.Connections)
             {
-                SetConnectionState(o.DiagramHost, conState);
+                SetConnectionState(sequenceStateElement.DiagramHost, conState);
             }
 
-            foreach (var crossingPoint in b.DiagramHostState.CrossingPoints)
+            foreach (var crossingPoint in sequenceStateElementState.DiagramHostState.CrossingPoints)
             {
-                AddPoint((BaseConnectionFactory)o.DiagramHost.ConnectionFactory, crossingPoint);
+                AddPoint((BaseConnectionFactory)sequenceStateElement.DiagramHost.ConnectionFactory, crossingPoint);
             }
 
-            foreach (var arrowPosition in b.DiagramHostState.ArrowPositions)
+            foreach (var arrowPosition in sequenceStateElementState.DiagramHostState.ArrowPositions)
             {
-                AddArrowPoint((BaseConnectionFactory)o.DiagramHost.ConnectionFactory, arrowPosition);
+                AddArrowPoint((BaseConnectionFactory)sequenceStateElement.DiagramHost.ConnectionFactory, arrowPosition);
             }
 
-            foreach (var ioState in b.DiagramHostState.StandAloneInputStates)
+            foreach (var ioState in sequenceStateElementState.DiagramHostState.StandAloneInputStates)
             {
-                AddIoElement(ioState, null, o);
+                AddIoElement(ioState, null, sequenceStateElement);
             }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void SetConnectionState(DiagramHost b, ConnectionState o)
+        void SetConnectionState(DiagramHost diagramHost, ConnectionState conState)
         {
-            var output = Guid.Parse(o.OutputElement);
-            var input = Guid.Parse(o.InputElement);
+            var output = Guid.Parse(conState.OutputElement);
+            var input = Guid.Parse(conState.InputElement);
 
-            BlockIoPlaceholder ioPlaceholder1 = (BlockIoPlaceholder)b.GetIoPlaceholder(output);
+            BlockIoPlaceholder ioPlaceholder1 = (BlockIoPlaceholder)diagramHost.GetIoPlaceholder(output);
 
             while (ioPlaceholder1 == null)
             {
                 throw new Exception($"Could not get ioPlaceholder with guid: {output}");
             }
 
-            BlockIoPlaceholder ioPlaceholder2 = (BlockIoPlaceholder)b.GetIoPlaceholder(input);
+            BlockIoPlaceholder ioPlaceholder2 = (BlockIoPlaceholder)diagramHost.GetIoPlaceholder(input);
 
             while (ioPlaceholder2 == null)
             {
                 throw new Exception($"Could not get ioPlaceholder with guid: {input}");
             }
 
-            DiagramHostConnectionElement conEl = new DiagramHostConnectionElement((BaseConnectionFactory)b.ConnectionFactory, ioPlaceholder1, ioPlaceholder2);
-            AddConnection(conEl, o);
-            b.Items.Add(conEl);
+            DiagramHostConnectionElement conEl = new DiagramHostConnectionElement((BaseConnectionFactory)diagramHost.ConnectionFactory, ioPlaceholder1, ioPlaceholder2);
+            AddConnection(conEl, conState);
+            diagramHost.Items.Add(conEl);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static void AddConnection(object conEl, object o)
+        static void AddConnection(object conEl, object state)
         {
             BaseConnectionElement newCon = (BaseConnectionElement) conEl;
-            ConnectionState bPath = (ConnectionState) o;
+            ConnectionState bPath = (ConnectionState) state;
 
             newCon.Path = new Path();
             newCon.Path.IsFound = bPath.IsFound;
@@ -579,40 +579,40 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Adds the point.
         /// </summary>
-        /// <param name="b">The b.</param>
-        /// <param name="o">The o.</param>
+        /// <param name="connectionFactory">The connection factory.</param>
+        /// <param name="crossingPoint">The crossing point to add.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddPoint(BaseConnectionFactory b, PointState o)
+        void AddPoint(BaseConnectionFactory connectionFactory, PointState crossingPoint)
         {
-            b.CrossingPoints.Add(new Point(o.X, o.Y));
+            connectionFactory.CrossingPoints.Add(new Point(crossingPoint.X, crossingPoint.Y));
         }
 
 
         /// <summary>
         /// Adds the arrow point.
         /// </summary>
-        /// <param name="b">The b.</param>
-        /// <param name="o">The arrow position to add.</param>
+        /// <param name="connectionFactory">The connection factory.</param>
+        /// <param name="arrowPosition">The arrow position to add.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddArrowPoint(BaseConnectionFactory b, PointState o)
+        void AddArrowPoint(BaseConnectionFactory connectionFactory, PointState arrowPosition)
         {
-            b.ArrowPositions.Add(new Point(o.X, o.Y));
+            connectionFactory.ArrowPositions.Add(new Point(arrowPosition.X, arrowPosition.Y));
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        BaseConnectionElement GetConnectionElement(List<SequenceStateElement> seqElements, ConnectionState o,
+        BaseConnectionElement GetConnectionElement(List<SequenceStateElement> seqElements, ConnectionState conState,
                                                  BaseConnectionFactory connectionFactory)
         {
-            var element1Guid = new Guid(o.OutputElement);
-            var element2Guid = new Guid(o.InputElement);
+            var element1Guid = new Guid(conState.OutputElement);
+            var element2Guid = new Guid(conState.InputElement);
 
             var element1 = seqElements.FirstOrDefault(x => x.Id == element1Guid);
             var element2 = seqElements.FirstOrDefault(x => x.Id == element2Guid);
 
 
             BaseConnectionElement conEl = new SequenceHostConnectionElement(connectionFactory, element1, element2);
-            AddConnection(conEl, o);
+            AddConnection(conEl, conState);
 
             return conEl;
         }
@@ -621,44 +621,44 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// initializates a <see cref="BlockElement"/> from the <see cref="BlockState"/>
         /// </summary>
-        /// <param name="b">The b.</param>
+        /// <param name="blockState">The block state.</param>
         /// <param name="diagramHost">The diagram host to which the block should be added.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddBlockState(BlockState b, DiagramHost diagramHost)
+        void AddBlockState(BlockState blockState, DiagramHost diagramHost)
         {
             BlockElement el;
 
 #pragma warning disable CC0031 // Check for null before calling a delegate
-            var type = Type.GetType(b.Type);
+            var type = Type.GetType(blockState.Type);
 #pragma warning restore CC0031 // Check for null before calling a delegate
 
             if (type == null)
             {
-                throw new Exception($"Block Type: {b.Type} could not be created.");
+                throw new Exception($"Block Type: {blockState.Type} could not be created.");
             }
 
             el = (BlockElement)Activator.CreateInstance(type);
 
-            if (b.Id == null)
+            if (blockState.Id == null)
             {
                 throw new Exception("The block does not contain information for the block id.");
             }
 
-            el.SetId(new Guid(b.Id));
+            el.SetId(new Guid(blockState.Id));
 
 
-            el.BlockIdentifier = b.BlockIdentifier;
-            el.Order = b.Order;
-            el.ExecutionId = b.ExecutionId;
-            el.DisplayName = b.DisplayName;
-            el.ShortName = b.ShortName;
-            el.X = b.X;
-            el.Y = b.Y;
-            el.IsExtendable = b.IsExtendable;
-            el.MaxVisibleInputCount = b.MaxVisibleInputCount;
-            el.MinVisibleInputCount = b.MinVisibleInputCount;
+            el.BlockIdentifier = blockState.BlockIdentifier;
+            el.Order = blockState.Order;
+            el.ExecutionId = blockState.ExecutionId;
+            el.DisplayName = blockState.DisplayName;
+            el.ShortName = blockState.ShortName;
+            el.X = blockState.X;
+            el.Y = blockState.Y;
+            el.IsExtendable = blockState.IsExtendable;
+            el.MaxVisibleInputCount = blockState.MaxVisibleInputCount;
+            el.MinVisibleInputCount = blockState.MinVisibleInputCount;
 
-            foreach (var additiveInputGroup in b.AdditiveInputGroups)
+            foreach (var additiveInputGroup in blockState.AdditiveInputGroups)
             {
                 var group = new AdditiveInputGroup();
 
@@ -673,14 +673,14 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
                 el.ExtensionHandle.AdditiveInputGroups.Add(group);
             }
 
-            el.ExtensionHandle.NextAdditiveInputGroup = b.NextAdditiveInputGroup;
-            el.ExtensionHandle.NextAdditiveInputInOnlyInputGroup = b.NextAdditiveInputInOnlyInputGroup;
+            el.ExtensionHandle.NextAdditiveInputGroup = blockState.NextAdditiveInputGroup;
+            el.ExtensionHandle.NextAdditiveInputInOnlyInputGroup = blockState.NextAdditiveInputInOnlyInputGroup;
             el.ExtensionHandle.DestinationIndexForNextAdditiveInputGroup =
-                b.DestinationIndexForNextAdditiveInputGroup;
+                blockState.DestinationIndexForNextAdditiveInputGroup;
 
             if (el.OutputPlaceholder == null)
             {
-                if (b.BlockType != default(BlockType))
+                if (blockState.BlockType != default(BlockType))
                 {
                     el.OutputPlaceholder = new AnalogInputPlaceholder();
                 }
@@ -694,7 +694,7 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
 
             int outputOrder = 0;
 
-            foreach (var ioPlaceholder in b.PlaseholderStates)
+            foreach (var ioPlaceholder in blockState.PlaseholderStates)
             {
                 AddIoPlaceholder(ioPlaceholder, inputPlaceholders, el, ref outputOrder);
             }
@@ -704,85 +704,85 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddIoPlaceholder(IoPlaceholderState b, ICollection<BlockIoPlaceholder> o, BlockElement x, ref int y)
+        void AddIoPlaceholder(IoPlaceholderState placeholderState, ICollection<BlockIoPlaceholder> inputPlaceholders, BlockElement block, ref int outputOrder)
         {
 
 
-            if (b.Type == null)
+            if (placeholderState.Type == null)
             {
                 throw new Exception("The state does not contain information for individual property gridparameter type information.");
             }
 
 #pragma warning disable CC0031 // Check for null before calling a delegate
-            var type = Type.GetType(b.Type);
+            var type = Type.GetType(placeholderState.Type);
 #pragma warning restore CC0031 // Check for null before calling a delegate
 
             if (type == null)
             {
-                throw new Exception($"Type: {b.Type} could not be created.");
+                throw new Exception($"Type: {placeholderState.Type} could not be created.");
             }
 
             var ioPlaceholder = (BlockIoPlaceholder)Activator.CreateInstance(type);
 
-            if (b.Id == null)
+            if (placeholderState.Id == null)
             {
                 throw new Exception("The state does not contain information for individual property gridparameter guid information.");
             }
 
-            ioPlaceholder.SetId(new Guid(b.Id));
+            ioPlaceholder.SetId(new Guid(placeholderState.Id));
 
-            if (b.IoGroupType == null)
+            if (placeholderState.IoGroupType == null)
             { 
                 throw new Exception("The state does not contain information for individual property gridparameter IoGroup information.");
             }
 
 
 #pragma warning disable CC0031 // Check for null before calling a delegate
-            var iogroupType = Type.GetType(b.IoGroupType);
+            var iogroupType = Type.GetType(placeholderState.IoGroupType);
 #pragma warning restore CC0031 // Check for null before calling a delegate
 
             if (iogroupType == null)
             {
-                throw new Exception($"IoGroup: {b.IoGroupType} could not be created.");
+                throw new Exception($"IoGroup: {placeholderState.IoGroupType} could not be created.");
             }
 
 
             var ioGroup = (BaseIoGroup)Activator.CreateInstance(iogroupType);
 
-            if (!string.IsNullOrEmpty(b.IoGroupName))
+            if (!string.IsNullOrEmpty(placeholderState.IoGroupName))
             {
-                ioGroup.IoGroupName = b.IoGroupName;
+                ioGroup.IoGroupName = placeholderState.IoGroupName;
             }
 
             ioPlaceholder.IoGroup = ioGroup;
-            ioPlaceholder.ParentBlock = x;
+            ioPlaceholder.ParentBlock = block;
 
-            ioPlaceholder.X = b.X;
-            ioPlaceholder.Y = b.Y;
+            ioPlaceholder.X = placeholderState.X;
+            ioPlaceholder.Y = placeholderState.Y;
 
-            if (b.IoElementState != null)
+            if (placeholderState.IoElementState != null)
             {
-                AddIoElement(b, ioPlaceholder);
+                AddIoElement(placeholderState, ioPlaceholder);
             }
 
             if (ioPlaceholder.Type == BlockIoPlaceholderType.Input)
             {
-                o.Add(ioPlaceholder);
+                inputPlaceholders.Add(ioPlaceholder);
                 return;
             }
 
             if (ioPlaceholder.Type == BlockIoPlaceholderType.Output)
             {
-                if (y == 0)
+                if (outputOrder == 0)
                 {
-                    x.OutputPlaceholder = ioPlaceholder;
+                    block.OutputPlaceholder = ioPlaceholder;
                 }
                 else
                 {
-                    x.AddAdditionalOutput(ioPlaceholder);
+                    block.AddAdditionalOutput(ioPlaceholder);
                 }
 
-                y++;
+                outputOrder++;
             }
         }
 
@@ -790,31 +790,30 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// initializates the <see cref="BaseIoElement"/> of a placeholder from the <see cref="IoPlaceholderState"/>
         /// </summary>
-        /// <param name="b">The placeholder state.</param>
-        /// <param name="o">The placeholder.</param>
+        /// <param name="placeholderState">The placeholder state.</param>
+        /// <param name="placeholder">The placeholder.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AddIoElement(IoPlaceholderState b, BlockIoPlaceholder o)
+        void AddIoElement(IoPlaceholderState placeholderState, BlockIoPlaceholder placeholder)
         {
-            if (Type.GetType(b.IoElementState.Type) == null)
+            if (Type.GetType(placeholderState.IoElementState.Type) == null)
             {
-                throw new Exception($"Type: {b.IoElementState.Type} could not be created.");
+                throw new Exception($"Type: {placeholderState.IoElementState.Type} could not be created.");
             }
 
-            BaseIoElement ioElement = AddIoElement(b.IoElementState, o, null);
-            o.SetIoElement(ioElement);
+            BaseIoElement ioElement = AddIoElement(placeholderState.IoElementState, placeholder, null);
+            placeholder.SetIoElement(ioElement);
         }
 
 
         /// <summary>
         /// initializates a <see cref="BaseIoElement"/> from the <see cref="IoState"/>
         /// </summary>
-        /// <param name="b">The b.</param>
-        /// <param name="o">The o.</param>
-        /// <param name="x">The sequence state element whose diagram host receives the io element.</param>
+        /// <param name="state">The io state.</param>
+        /// <param name="placeholder">The placeholder receiving the io element, or null for a stand-alone input.</param>
+        /// <param name="sequenceStateElement">The sequence state element whose diagram host receives the io element.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        BaseIoElement AddIoElement(IoState b, BlockIoPlaceholder o, SequenceStateElement x)
+        BaseIoElement AddIoElement(IoState state, BlockIoPlaceholder placeholder, SequenceStateElement sequenceStateElement)
         {
-            IoState state = b;
             BaseBlockIoElement baseIoElement;
 
 
@@ -825,7 +824,7 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
 
             if (type == null)
             {
-                throw new Exception($"Type: {b.Type} could not be created.");
+                throw new Exception($"Type: {state.Type} could not be created.");
             }
 
             if (state.Id == null)
@@ -836,9 +835,9 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
 
             baseIoElement = (BaseBlockIoElement)Activator.CreateInstance(type);
 
-            if (o != null)
+            if (placeholder != null)
             {
-                o.SetIoElement(baseIoElement);
+                placeholder.SetIoElement(baseIoElement);
             }
             else
             {
@@ -881,7 +880,7 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
 
             if (state.DiagramPlaceholderState != null)
             {
-                RestoreDiagramPlaceholder(state.DiagramPlaceholderState, o, baseIoElement);
+                RestoreDiagramPlaceholder(state.DiagramPlaceholderState, placeholder, baseIoElement);
                 baseIoElement.DiagramOutputPlaceholder.ParentIoElement = baseIoElement;
             }
 
@@ -894,9 +893,9 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
                     .FirstOrDefault(item => (int)item.ValueType == state.ValueInverterType);
             }
 
-            if (x != null)
+            if (sequenceStateElement != null)
             {
-                x.DiagramHost.Items.Add(baseIoElement);
+                sequenceStateElement.DiagramHost.Items.Add(baseIoElement);
             }
 
             return baseIoElement;
@@ -906,52 +905,52 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <summary>
         /// Restores the diagram output placeholder of an io element.
         /// </summary>
-        /// <param name="b">The placeholder state.</param>
-        /// <param name="o">The placeholder holding the io element.</param>
-        /// <param name="x">The io element.</param>
+        /// <param name="placeholderState">The placeholder state.</param>
+        /// <param name="ioPlaceholder">The placeholder holding the io element.</param>
+        /// <param name="ioElement">The io element.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void RestoreDiagramPlaceholder(IoPlaceholderState b, BlockIoPlaceholder o, BaseBlockIoElement x)
+        void RestoreDiagramPlaceholder(IoPlaceholderState placeholderState, BlockIoPlaceholder ioPlaceholder, BaseBlockIoElement ioElement)
         {
-            var type = Type.GetType(b.Type);
+            var type = Type.GetType(placeholderState.Type);
 
             if (type == null)
             {
-                throw new Exception($"Type: {b.Type} could not be created.");
+                throw new Exception($"Type: {placeholderState.Type} could not be created.");
             }
 
             var placeholder = (BlockIoPlaceholder)Activator.CreateInstance(type);
 
-            if (b.Id == null)
+            if (placeholderState.Id == null)
             {
                 throw new Exception("The state does not contain information for individual property gridparameter guid information.");
             }
 
-            placeholder.SetId(new Guid(b.Id));
+            placeholder.SetId(new Guid(placeholderState.Id));
 
-            if (o != null)
+            if (ioPlaceholder != null)
             {
-                placeholder.ParentBlock = o.ParentBlock;
+                placeholder.ParentBlock = ioPlaceholder.ParentBlock;
             }
 
-            if (b.IoElementState != null)
+            if (placeholderState.IoElementState != null)
             {
-                RestoreDiagramOutputElement(b, placeholder);
+                RestoreDiagramOutputElement(placeholderState, placeholder);
             }
 
-            x.DiagramOutputPlaceholder = placeholder;
-            x.DiagramOutputPlaceholder.ParentIoElement = x;
+            ioElement.DiagramOutputPlaceholder = placeholder;
+            ioElement.DiagramOutputPlaceholder.ParentIoElement = ioElement;
         }
 
 
         /// <summary>
         /// Restores the diagram output element of a diagram output placeholder.
         /// </summary>
-        /// <param name="b">The placeholder state.</param>
-        /// <param name="o">The diagram output placeholder.</param>
+        /// <param name="placeholderState">The placeholder state.</param>
+        /// <param name="placeholder">The diagram output placeholder.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void RestoreDiagramOutputElement(IoPlaceholderState b, BlockIoPlaceholder o)
+        void RestoreDiagramOutputElement(IoPlaceholderState placeholderState, BlockIoPlaceholder placeholder)
         {
-            var ioState = b.IoElementState;
+            var ioState = placeholderState.IoElementState;
             var type = Type.GetType(ioState.Type);
 
             if (type == null)
@@ -969,8 +968,8 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
             outputElement.SetId(new Guid(ioState.Id));
             outputElement.DisplayName = ioState.DisplayName;
             outputElement.ShortName = ioState.ShortName;
-            outputElement.X = b.X;
-            outputElement.Y = b.Y;
+            outputElement.X = placeholderState.X;
+            outputElement.Y = placeholderState.Y;
             outputElement.IoElementIdentifier = ioState.IoElementIdentifier;
             outputElement.ParameterAddress = ioState.ParameterAddress;
             outputElement.ParameterAddressType = ioState.ParameterAddressType;
@@ -1002,7 +1001,7 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
 
             try
             {
-                o.SetIoElement(outputElement);
+                placeholder.SetIoElement(outputElement);
             }
             catch (ArgumentException ex)
             {

@@ -167,11 +167,11 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double GetValueFromBinary(DataSection.DataItems.Constant c)
+        private double GetValueFromBinary(DataSection.DataItems.Constant constant)
         {
-            var decimals = c.DisplayFormat >> 8;  // number of decimals, upper byte
+            var decimals = constant.DisplayFormat >> 8;  // number of decimals, upper byte
 
-            var integerValue = BitConverter.ToInt32((byte[])c.Value, 0);
+            var integerValue = BitConverter.ToInt32((byte[])constant.Value, 0);
             string stringValue = integerValue.ToString(CultureInfo.CurrentUICulture);
 
             if (decimals > 0)

@@ -30,16 +30,16 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.E
             this.Size = this.CalcSize();
         }
 
-        private void SetBlockParameters(BlockContainer b)
+        private void SetBlockParameters(BlockContainer blockContainer)
         {
-            if (b == null)
+            if (blockContainer == null)
             {
-                throw new ArgumentNullException(nameof(b), "The Block container cannot be null");
+                throw new ArgumentNullException(nameof(blockContainer), "The Block container cannot be null");
             }
 
-            this.ExecutionId = b.ExecutionId;
-            this.CoordX = b.CoordX;
-            this.CoordY = b.CoordY;
+            this.ExecutionId = blockContainer.ExecutionId;
+            this.CoordX = blockContainer.CoordX;
+            this.CoordY = blockContainer.CoordY;
         }
 
         private ushort CalcSize()

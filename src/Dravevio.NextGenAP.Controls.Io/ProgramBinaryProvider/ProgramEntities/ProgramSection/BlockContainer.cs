@@ -137,49 +137,49 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
       Size = (ushort)InitSize();
     }
 
-    private uint GetDataSectionId(IoState b, Dictionary<IoState, uint> o)
+    private uint GetDataSectionId(IoState state, Dictionary<IoState, uint> dataSectionItemIds)
     {
-      if (b == null)
+      if (state == null)
       {
         return 0;
       }
 
-      uint ioElementId = o.Where(item => item.Key == b)
+      uint ioElementId = dataSectionItemIds.Where(item => item.Key == state)
                                        .Select(item => item.Value)
                                        .FirstOrDefault();
       if (ioElementId == 0)
       {
-        var type = global::System.Type.GetType(b.Type);
+        var type = global::System.Type.GetType(state.Type);
         if (type == typeof(ConstantBooleanIoElement) || type == typeof(ConstantNumericIoElement))
         {
-          var ioState = o.FirstOrDefault(x => x.Key.Type == b.Type && x.Key.Value == b.Value);
+          var ioState = dataSectionItemIds.FirstOrDefault(x => x.Key.Type == state.Type && x.Key.Value == state.Value);
           return ioState.Value;
         }
         else if (type == typeof(DigitalIoElement) || type == typeof(AnalogIoElement) || type == typeof(DigitalDiagramOutput) || type == typeof(AnalogDiagramOutput))
         {
-          var ioState = o.FirstOrDefault(x => x.Key.Type == b.Type && x.Key.IoElementIdentifier == b.IoElementIdentifier);
+          var ioState = dataSectionItemIds.FirstOrDefault(x => x.Key.Type == state.Type && x.Key.IoElementIdentifier == state.IoElementIdentifier);
           return ioState.Value;
         }
         else if (type == typeof(ParameterBooleanIoElement) || type == typeof(ParameterNumericIoElement) || type == typeof(ParameterBooleanDiagramOutput) || type == typeof(ParameterNumericDiagramOutput))
         {
-          var ioState = o.FirstOrDefault(x => x.Key.Type == b.Type && x.Key.ParameterAddress == b.ParameterAddress);
+          var ioState = dataSectionItemIds.FirstOrDefault(x => x.Key.Type == state.Type && x.Key.ParameterAddress == state.ParameterAddress);
           return ioState.Value;
         }
         else if (type == typeof(StateTransitionDiagramOutput))
         {
-          var ioState = o.FirstOrDefault(x => x.Key.Type == b.Type && x.Key.Order == b.Order);
+          var ioState = dataSectionItemIds.FirstOrDefault(x => x.Key.Type == state.Type && x.Key.Order == state.Order);
           return ioState.Value;
         }
       }
       return ioElementId;
     }
 
-    private uint GetConnectedId(IDictionary<IoPlaceholderState, BlockState> b, IoPlaceholderState o)
+    private uint GetConnectedId(IDictionary<IoPlaceholderState, BlockState> connections, IoPlaceholderState placeholderState)
     {
       uint result = 0;
-      if (b.Any(x => x.Key == o))
+      if (connections.Any(x => x.Key == placeholderState))
       {
-        result = b.FirstOrDefault(x => x.Key == o).Value.ExecutionId;
+        result = connections.FirstOrDefault(x => x.Key == placeholderState).Value.ExecutionId;
       }
       return result;
     }

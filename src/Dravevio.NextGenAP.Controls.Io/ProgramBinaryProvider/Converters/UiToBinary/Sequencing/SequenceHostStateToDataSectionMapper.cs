@@ -30,11 +30,11 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
             Properties.Add(BinaryProcessor.ValueIoAddressesNextStart, connectedIos);
         }
 
-        private uint CalculateSize(DataSection b)
+        private uint CalculateSize(DataSection dataSection)
         {
-            uint size = (uint)BinaryHelper.GetNumberOf32BitBlocks(b.Size);
+            uint size = (uint)BinaryHelper.GetNumberOf32BitBlocks(dataSection.Size);
 
-            foreach (var x in b.DataSectionItems)
+            foreach (var x in dataSection.DataSectionItems)
             {
                 size += x.Size;
             }

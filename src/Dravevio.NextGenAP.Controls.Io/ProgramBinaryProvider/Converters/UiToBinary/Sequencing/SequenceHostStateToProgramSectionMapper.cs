@@ -28,15 +28,15 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
             targetInstance.Size = ((ushort)CalculateSize(targetInstance));
         }
 
-        private uint CalculateSize(ProgramSection b)
+        private uint CalculateSize(ProgramSection programSection)
         {
             uint size = 0;
-            foreach (var x in b.BlockContainers)
+            foreach (var x in programSection.BlockContainers)
             {
                 size += x.Size;
             }
 
-            foreach (SequenceStateContainer d in b.SequenceStateContainers)
+            foreach (SequenceStateContainer d in programSection.SequenceStateContainers)
             {
                 size += d.Size;
             }
