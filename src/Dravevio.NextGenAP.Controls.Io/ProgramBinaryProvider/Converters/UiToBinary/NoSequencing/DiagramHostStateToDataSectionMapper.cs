@@ -22,9 +22,9 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
         {
             Dictionary<IoState, uint> ioElementAddressMapping;
 
-            if (Properties.ContainsKey("MappedIoElements"))
+            if (Properties.ContainsKey(BinaryProcessor.ValueIoAddressesNextStart))
             {
-                ioElementAddressMapping = Properties["MappedIoElements"] as Dictionary<IoState, uint>;
+                ioElementAddressMapping = Properties[BinaryProcessor.ValueIoAddressesNextStart] as Dictionary<IoState, uint>;
                 if (ioElementAddressMapping == null)
                     ioElementAddressMapping = new Dictionary<IoState, uint>();
             }
@@ -39,10 +39,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
 
             uint maxAddressValue = 0x10000001;
 
-            Dictionary<IoState, uint>.Enumerator e = ioElementAddressMapping.GetEnumerator();
-            while (e.MoveNext())
+            foreach (KeyValuePair<IoState, uint> pair in ioElementAddressMapping)
             {
-                KeyValuePair<IoState, uint> pair = e.Current;
                 if (pair.Value == maxAddressValue)
                     maxAddressValue++;
                 if (maxAddressValue > 0x1FFFFFFF)
@@ -71,8 +69,8 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
             }
             targetInstance.Size = (ushort)CalculateSize(targetInstance);
 
-            Properties.Remove("MappedIoElements");
-            Properties.Add("MappedIoElements", ioElementAddressMapping);
+            Properties.Remove(BinaryProcessor.ValueIoAddressesNextStart);
+            Properties.Add(BinaryProcessor.ValueIoAddressesNextStart, ioElementAddressMapping);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
