@@ -103,9 +103,9 @@ namespace Dravevio.NextGenAP.Controls.Io.ElementFactories
                 for (var j = 0; j < group.NumOfIDs; j++)
                 {
                     var inputId = group.IDdata[j];
-                    var method = allBlocks.FirstOrDefault(x => x.BlockIdentifier == inputId);
-                    if (method != null)
-                        method.OrderInGroup = j;
+                    var block = allBlocks.FirstOrDefault(x => x.BlockIdentifier == inputId);
+                    if (block != null)
+                        block.OrderInGroup = j;
                 }
             }
         }

@@ -10,7 +10,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.NetwayGeneration
         {
             if (commentSection?.CommentContainer == null) return;
             var comment = commentSection.CommentContainer.Comments.FirstOrDefault(x =>
-                x.AssocType == 1 &&
+                x.AssocType == (ushort)ASSOCIATION.SEQ_STATE &&
                 x.ExecutionId == target.Order);
 
             if (string.IsNullOrWhiteSpace(comment?.Text)) return;

@@ -37,7 +37,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.NetwayGeneration
                 pinNumber = 0xF000 | instanceBlockChildren.IndexOf(source) + 1;
 
             var comment = commentSection.CommentContainer.Comments.FirstOrDefault(x =>
-                x.AssocType == 3 &&
+                x.AssocType == (ushort)ASSOCIATION.INPUT &&
                 x.ExecutionId == execId &&
                 x.PinNumber == pinNumber);
 

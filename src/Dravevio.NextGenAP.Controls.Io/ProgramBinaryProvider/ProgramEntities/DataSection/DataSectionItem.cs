@@ -44,7 +44,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.D
         /// <returns></returns>
         public bool ProcessData(IoState input, ref uint dynamicId)
         {
-            var entryType = System.Type.GetType((string)input.Type); //declaration ioElement command
+            var entryType = System.Type.GetType(input.Type); //declaration ioElement command
 
             if (entryType == typeof(ConstantNumericIoElement))
             {

@@ -16,11 +16,11 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.D
             double value = 0.0;
             bool boolOutput = false;
 
-            if (double.TryParse((string)input.Value, NumberStyles.Float, CultureInfo.CurrentUICulture, out value))
+            if (double.TryParse(input.Value, NumberStyles.Float, CultureInfo.CurrentUICulture, out value))
             {
                 SetValue(value);
             }
-            else if (bool.TryParse((string)input.Value, out boolOutput))
+            else if (bool.TryParse(input.Value, out boolOutput))
             {
                 SetValue(boolOutput ? 1 : 0);
             }
