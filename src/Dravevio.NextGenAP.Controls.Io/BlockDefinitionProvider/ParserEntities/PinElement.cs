@@ -62,17 +62,17 @@ public class PinElement
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public int Parse(BinaryReader reader)
     {
-        int index = 0;
+        int length = 0;
         this.PinDataType = (PinElement.PinType)reader.ReadUInt16();
-        int num1 = index + 2;
+        length += 2;
         this.TextType = (BlockDefinitionParser.TextType)(byte)reader.ReadUInt16();
-        int num2 = num1 + 2;
+        length += 2;
         this.TextLen = reader.ReadUInt16();
-        int num3 = num2 + 2;
+        length += 2;
         StringBuilder stringBuilder = new StringBuilder();
-        this.TextData = stringBuilder.Append(reader.ReadChars((int)this.TextLen)).ToString();
-        int num4 = num3 + (int)this.TextLen;
-        return num4;
+        this.TextData = stringBuilder.Append(reader.ReadChars(this.TextLen)).ToString();
+        length += this.TextLen;
+        return length;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -85,7 +85,7 @@ public class PinGroup
         this.Size = reader.ReadUInt16();
         length += 2;
         this.Pins = new List<PinElement>();
-        for (int pinIndex = 0; pinIndex < (int)this.NPins; pinIndex++)
+        for (int pinIndex = 0; pinIndex < this.NPins; pinIndex++)
         {
             PinElement pinElement = new PinElement();
             length += pinElement.Parse(reader);

@@ -12,19 +12,15 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO
 
         public override void Write(string value)
         {
-            while (true)
+            var s = value ?? string.Empty;
+            var blockArray = s.ToCharArray().ToList();
+
+            while (blockArray.Count % 4 != 0)
             {
-                var s = value ?? string.Empty;
-                var blockArray = s.ToCharArray().Select(x => x).ToList();
-
-                while (blockArray.Count % 4 != 0)
-                {
-                    blockArray.Add('\0');
-                }
-
-                this.Write(blockArray.ToArray());
-                break;
+                blockArray.Add('\0');
             }
+
+            this.Write(blockArray.ToArray());
         }
     }
 }

@@ -19,10 +19,9 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities
                 throw new ArgumentNullException("data", "can't be null");
 
             UInt16 result = 0xFFFF;
-            UInt16[] sourceArray = data;
-            for (int i = 0; i < sourceArray.Length; i++)
+            for (int i = 0; i < data.Length; i++)
             {
-                var item = sourceArray[i];
+                var item = data[i];
 
                 result = this.Crc16(item, result);
             }
