@@ -10,7 +10,6 @@ using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.Progr
 using Dravevio.NextGenAP.Controls.Io.StateProvider;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO;
 using StringWriter = Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO.String32AppendBinaryWriter;
-using System.Runtime.CompilerServices;
 
 namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 {
@@ -25,7 +24,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 		/// <value>
 		///     The program info.
 		/// </value>
-		public ProgramInfo ProgramInfo { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]protected set; }
+		public ProgramInfo ProgramInfo { get; protected set; }
 
         protected uint _availableDriveMemorySize;
         /// <summary>
@@ -34,7 +33,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
         /// <value>
         ///     The program section.
         /// </value>
-        public ProgramSection ProgramSection { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]protected set; }
+        public ProgramSection ProgramSection { get; protected set; }
 
 		/// <summary>
 		///     Gets or sets the data section.
@@ -42,7 +41,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 		/// <value>
 		///     The data section.
 		/// </value>
-		public DataSection DataSection { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]protected set; }
+		public DataSection DataSection { get; protected set; }
 
 		/// <summary>
 		///     Gets or sets the comment section.
@@ -50,7 +49,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 		/// <value>
 		///     The comment section.
 		/// </value>
-		public CommentSection CommentSection { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]protected set; }
+		public CommentSection CommentSection { get; protected set; }
 
 		/// <summary>
 		///     Gets or sets the extra section.
@@ -58,7 +57,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 		/// <value>
 		///     The extra section.
 		/// </value>
-		public ExtraSection ExtraSection { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]protected set; }
+		public ExtraSection ExtraSection { get; protected set; }
 		protected DiagramStateProvider _stateProvider;
 		protected CrcGenerator _crcGenerator;
 
@@ -72,14 +71,12 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 		/// </summary>
 		public const string ValueIoAddressesNextStart = "MappedIoElements";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected BinaryProcessor(uint availableMemorySize)
         {
             _crcGenerator = new CrcGenerator();
             _availableDriveMemorySize = availableMemorySize;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected List<ushort> GetCrcArrayData(BinGeneratorWriteMode writeMode, out int sizeInBytes)
         {
             var programInfoAndSectionSize = (ProgramInfo.Size + ProgramSection.Size)*2;
@@ -113,7 +110,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
             return data;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected List<ushort> GetCrcProgramData(BinGeneratorWriteMode writeMode, out int sizeInBytes)
         {
             var data = new List<ushort>();
@@ -139,7 +135,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
             return data;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected List<ushort> GetCrcDataSectionData(BinGeneratorWriteMode writeMode, out int sizeInBytes)
         {
             var data = new List<ushort>();
@@ -164,7 +159,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
             return data;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public uint GetCalculatedCrc()
         {
             int tmp;
@@ -172,7 +166,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
             return _crcGenerator.GetCrc(data);
         }
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public uint GetCalculatedCrcs(uint engineVersion)
 		{
 			int tmp;

@@ -18,7 +18,6 @@ using Dravevio.NextGenAP.Controls.Models.ConnectionFactory;
 using Dravevio.NextGenAP.Controls.ConnectionElements;
 using Dravevio.NextGenAP.Core.Models.Pathfinding;
 using System.Windows;
-using System.Runtime.CompilerServices;
 using Dravevio.NextGenAP.Controls.Models;
 
 namespace Dravevio.NextGenAP.Controls.Io.StateProvider
@@ -34,7 +33,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// Gets the state of the diagram host.
         /// </summary>
         /// <param name="sequenceHost">The sequence host.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override SequenceHostState GetSequenceHostState(SequenceHost sequenceHost)
         {
             var hostState = new SequenceHostState();
@@ -82,7 +80,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// Gets the diagram host state.
         /// </summary>
         /// <param name="diagramHost">The diagram host.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DiagramHostState GetDiagramHostState(DiagramHost diagramHost)
         {
             var hostState = new DiagramHostState();
@@ -125,7 +122,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// Gets the state of the sequence state element.
         /// </summary>
         /// <param name="seqState">The sequence state.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         SequenceStateElementState GetSeqStateElementState(SequenceStateElement seqState)
         {
             var seqStateState = new SequenceStateElementState
@@ -146,7 +142,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// Gets the state of the block.
         /// </summary>
         /// <param name="block">The block element.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         BlockState GetBlockState(BlockElement block)
         {
             var blockState = new BlockState
@@ -208,7 +203,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// Gets the state of the connection.
         /// </summary>
         /// <param name="connection">The connection element.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         ConnectionState GetConnectionState(BaseConnectionElement connection)
         {
             var conState = new ConnectionState
@@ -240,7 +234,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         PointState GetConnectionPoint(double x, double y)
         {
             var p= new PointState();
@@ -250,7 +243,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddIoPlaceholderState(BlockIoPlaceholder ioPlaceHolder, BlockState state)
         {
             IoPlaceholderState placeholderState;
@@ -278,7 +270,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// Gets the state of the io.
         /// </summary>
         /// <param name="ioElement">The io element.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         IoState GetIoState(BaseIoElement ioElement)
         {
             var ioState = new IoState
@@ -333,7 +324,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="ioElement">The io element.</param>
         /// <param name="ioState">The io state.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddDiagramPlaceholderState(BaseIoElement ioElement, IoState ioState)
         {
             var placeholder = ((BaseBlockIoElement)ioElement).DiagramOutputPlaceholder;
@@ -359,7 +349,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="ioElement">The io element.</param>
         /// <param name="placeholderState">The placeholder state.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddDiagramIoState(BaseIoElement ioElement, IoPlaceholderState placeholderState)
         {
             var ioState = new IoState
@@ -408,7 +397,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <param name="sequenceProgramStates">The sequence program states.</param>
         /// <param name="baseProgramState">State of the base program.</param>
         /// <param name="connectionFactory"> The connection factory</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void RestoreFromState(SequenceHostState hostState, out IEnumerable<IStateExtractable> sequenceProgramStates, out IStateExtractable baseProgramState, BaseConnectionFactory connectionFactory, out List<BaseConnectionElement> connections)
         {
             if (hostState.BaseProgramStateElement == null)
@@ -453,7 +441,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// initializates a <see cref="SequenceStateElement"/> from the <see cref="SequenceStateElementState"/>
         /// </summary>
         /// <param name="state">The state.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         SequenceStateElement GetSequenceState(SequenceStateElementState state)
         {
             SequenceStateElement seqState;
@@ -493,7 +480,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="sequenceStateElementState">The sequence state element state.</param>
         /// <param name="sequenceStateElement">The sequence state element.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void RestoreDiagramHost(SequenceStateElementState sequenceStateElementState, SequenceStateElement sequenceStateElement)
         {
             sequenceStateElement.DiagramHost = new DiagramHost();
@@ -525,7 +511,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void SetConnectionState(DiagramHost diagramHost, ConnectionState conState)
         {
             var output = Guid.Parse(conState.OutputElement);
@@ -550,7 +535,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
             diagramHost.Items.Add(conEl);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static void AddConnection(object conEl, object state)
         {
             BaseConnectionElement newCon = (BaseConnectionElement) conEl;
@@ -581,7 +565,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="connectionFactory">The connection factory.</param>
         /// <param name="crossingPoint">The crossing point to add.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddPoint(BaseConnectionFactory connectionFactory, PointState crossingPoint)
         {
             connectionFactory.CrossingPoints.Add(new Point(crossingPoint.X, crossingPoint.Y));
@@ -593,14 +576,12 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="connectionFactory">The connection factory.</param>
         /// <param name="arrowPosition">The arrow position to add.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddArrowPoint(BaseConnectionFactory connectionFactory, PointState arrowPosition)
         {
             connectionFactory.ArrowPositions.Add(new Point(arrowPosition.X, arrowPosition.Y));
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         BaseConnectionElement GetConnectionElement(List<SequenceStateElement> seqElements, ConnectionState conState,
                                                  BaseConnectionFactory connectionFactory)
         {
@@ -623,7 +604,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="blockState">The block state.</param>
         /// <param name="diagramHost">The diagram host to which the block should be added.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddBlockState(BlockState blockState, DiagramHost diagramHost)
         {
             BlockElement el;
@@ -703,7 +683,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
             diagramHost.Items.Add(el);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddIoPlaceholder(IoPlaceholderState placeholderState, ICollection<BlockIoPlaceholder> inputPlaceholders, BlockElement block, ref int outputOrder)
         {
 
@@ -792,7 +771,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="placeholderState">The placeholder state.</param>
         /// <param name="placeholder">The placeholder.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void AddIoElement(IoPlaceholderState placeholderState, BlockIoPlaceholder placeholder)
         {
             if (Type.GetType(placeholderState.IoElementState.Type) == null)
@@ -811,7 +789,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <param name="state">The io state.</param>
         /// <param name="placeholder">The placeholder receiving the io element, or null for a stand-alone input.</param>
         /// <param name="sequenceStateElement">The sequence state element whose diagram host receives the io element.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         BaseIoElement AddIoElement(IoState state, BlockIoPlaceholder placeholder, SequenceStateElement sequenceStateElement)
         {
             BaseBlockIoElement baseIoElement;
@@ -908,7 +885,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// <param name="placeholderState">The placeholder state.</param>
         /// <param name="ioPlaceholder">The placeholder holding the io element.</param>
         /// <param name="ioElement">The io element.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void RestoreDiagramPlaceholder(IoPlaceholderState placeholderState, BlockIoPlaceholder ioPlaceholder, BaseBlockIoElement ioElement)
         {
             var type = Type.GetType(placeholderState.Type);
@@ -947,7 +923,6 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
         /// </summary>
         /// <param name="placeholderState">The placeholder state.</param>
         /// <param name="placeholder">The diagram output placeholder.</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         void RestoreDiagramOutputElement(IoPlaceholderState placeholderState, BlockIoPlaceholder placeholder)
         {
             var ioState = placeholderState.IoElementState;

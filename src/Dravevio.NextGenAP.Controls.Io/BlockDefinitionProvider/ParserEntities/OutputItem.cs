@@ -14,11 +14,11 @@ public class OutputItem
 
     public ushort Len
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.len;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.len = value;
         }
@@ -26,11 +26,11 @@ public class OutputItem
 
     public PinElement PinElement
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.pinElement;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.pinElement = value;
         }
@@ -38,11 +38,11 @@ public class OutputItem
 
     public uint Id
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.id;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.id = value;
         }
@@ -50,11 +50,11 @@ public class OutputItem
 
     public PinElement.PinAddressType PinAddressType
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.pinAddressType;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.pinAddressType = value;
         }
@@ -62,11 +62,11 @@ public class OutputItem
 
     public uint PinAddress
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.pinAddress;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.pinAddress = value;
         }
@@ -74,17 +74,16 @@ public class OutputItem
 
     public uint PinInitValue
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.pinInitValue;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.pinInitValue = value;
         }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Parse(BinaryReader reader)
     {
         int length = 0;
@@ -110,7 +109,6 @@ public class OutputItem
         }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public OutputItem()
     {
     }

@@ -10,17 +10,16 @@ public class Outputs : ItemList
 
     public List<OutputItem> Items
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.items;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.items = value;
         }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public override void Parse(BinaryReader reader)
     {
         this.ListCount = reader.ReadUInt16();
@@ -34,7 +33,6 @@ public class Outputs : ItemList
         }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public Outputs()
     {
     }

@@ -13,11 +13,11 @@ public class PinElement
 
     public PinElement.PinType PinDataType
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.pinDataType;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.pinDataType = value;
         }
@@ -25,11 +25,11 @@ public class PinElement
 
     public BlockDefinitionParser.TextType TextType
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.textType;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.textType = value;
         }
@@ -37,11 +37,11 @@ public class PinElement
 
     public ushort TextLen
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.textLen;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.textLen = value;
         }
@@ -49,17 +49,16 @@ public class PinElement
 
     public string TextData
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.textData;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.textData = value;
         }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public int Parse(BinaryReader reader)
     {
         int length = 0;
@@ -75,7 +74,6 @@ public class PinElement
         return length;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public PinElement()
     {
     }

@@ -14,11 +14,11 @@ public class PinGroup
 
     public ushort Index
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.index;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.index = value;
         }
@@ -26,11 +26,11 @@ public class PinGroup
 
     public ushort NPins
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.nPins;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.nPins = value;
         }
@@ -38,11 +38,11 @@ public class PinGroup
 
     public PinGroup.PinGroupType Type
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.type;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.type = value;
         }
@@ -50,11 +50,11 @@ public class PinGroup
 
     public ushort Size
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.size;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.size = value;
         }
@@ -62,17 +62,16 @@ public class PinGroup
 
     public List<PinElement> Pins
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get 
+        get
         {
             return this.pins;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal set 
+        internal set
         {
             this.pins = value;
         }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public int Parse(BinaryReader reader)
     {
         int length = 0;
@@ -94,7 +93,6 @@ public class PinGroup
         return length;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public PinGroup()
     {
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities;
 using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
@@ -16,13 +15,11 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters
         /// </summary>
         public const string IoStatesWithId = BinaryProcessor.ValueIoAddressesNextStart;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IDictionary<IoPlaceholderState, BlockState> CollectConnectionsToInputs(SequenceStateElementState sequenceStepState)
         {
             return CollectConnectionsToInputs(sequenceStepState.DiagramHostState);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IDictionary<IoPlaceholderState, BlockState> CollectConnectionsToInputs(DiagramHostState diagramHostState)
         {
             var inputsAndCorrespondingBlock = new Dictionary<IoPlaceholderState, BlockState>();
@@ -67,14 +64,12 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters
             return inputsAndCorrespondingBlock;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static BlockState GetBlockStateById(IEnumerable<BlockState> blockStates, object id)
         {
             var placeholderId = (string)id;
             return blockStates.FirstOrDefault(blockState => blockState.PlaseholderStates.Any(y => y.Id.Equals(placeholderId)));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static IoPlaceholderState GetPlaceHolderStateById(IEnumerable<BlockState> blockStates, object id)
         {
             var placeholderId = (string)id;

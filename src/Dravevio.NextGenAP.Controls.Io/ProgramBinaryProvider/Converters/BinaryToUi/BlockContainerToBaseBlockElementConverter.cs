@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using Dravevio.NextGenAP.Core.Converters;
 using Dravevio.NextGenAP.Controls.Abstract;
@@ -23,7 +22,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
     [Export(typeof(IMappingResolver<ProgramSection.BlockContainer, BlockElement>))]
     public class BlockContainerToBaseBlockElementConverter : MappingResolver<ProgramSection.BlockContainer, BlockElement>
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Map(ProgramSection.BlockContainer sourceInstance, ref BlockElement targetInstance)
         {
             targetInstance.X = sourceInstance.CoordX;
@@ -166,7 +164,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
             targetInstance.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private double GetValueFromBinary(DataSection.DataItems.Constant constant)
         {
             var decimals = constant.DisplayFormat >> 8;  // number of decimals, upper byte
@@ -217,7 +214,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
             throw new Exception("Constant value conversion error.");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ApplyInverter(object inputItem, object ioElement)
         {
             if (((ProgramSection.InputItem)inputItem).Type == ProgramSection.InputItem.InputType.InvertedBoolean)

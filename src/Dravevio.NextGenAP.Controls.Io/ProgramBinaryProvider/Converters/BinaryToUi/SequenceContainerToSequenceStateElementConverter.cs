@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Dravevio.NextGenAP.Controls.Abstract;
 using Dravevio.NextGenAP.Controls.Abstract.Primitives;
@@ -27,12 +26,10 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
     [Export(typeof(IMappingResolver<SequenceStateContainer, SequenceStateElement>))]
     public class SequenceContainerToSequenceStateElementConverter : MappingResolver<SequenceStateContainer, SequenceStateElement>
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public SequenceContainerToSequenceStateElementConverter()
         {
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Map(SequenceStateContainer sourceInstance, ref SequenceStateElement targetInstance)
         {
             targetInstance.DisplayName = "State" + sourceInstance.StateNum;
@@ -150,7 +147,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.Binary
             NetwayGeneration.NameBehavior.SetSeqStateCommentsOnLoad(targetInstance, commentSection);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private uint GetNextStateBit(uint val)
         {
             byte[] byteData = BitConverter.GetBytes(val);

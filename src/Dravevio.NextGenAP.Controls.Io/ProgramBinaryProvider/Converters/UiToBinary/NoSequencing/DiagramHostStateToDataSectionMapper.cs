@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Dravevio.NextGenAP.Controls.BlockElements.IoPlaceholders;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.DataSection;
 using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
@@ -17,7 +16,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
     [Export(typeof(IMappingResolver<DiagramHostState, DataSection>))]
     public class DiagramHostStateToDataSectionMapper : MappingResolver<DiagramHostState, DataSection>
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Map(DiagramHostState sourceInstance, ref DataSection targetInstance)
         {
             Dictionary<IoState, uint> ioElementAddressMapping;
@@ -73,7 +71,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
             Properties.Add(BinaryProcessor.ValueIoAddressesNextStart, ioElementAddressMapping);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private Dictionary<IoState, uint> ProcessValidIoStates(List<IoState> alreadyMappedIos, List<IoState> mustBeMappedIos, DataSection dataSection,
             ref uint maxAddressValue)
         {
@@ -122,7 +119,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
             return newMappings;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private uint CalculateSize(DataSection dataSection)
         {
             uint size = 0;

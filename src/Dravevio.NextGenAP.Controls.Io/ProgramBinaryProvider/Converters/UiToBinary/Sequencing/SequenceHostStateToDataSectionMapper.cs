@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using System.Runtime.CompilerServices;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.DataSection;
 using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
 using Dravevio.NextGenAP.Core.Converters;
@@ -10,7 +9,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
     [Export(typeof(IMappingResolver<SequenceHostState, DataSection>))]
     public class SequenceHostStateToDataSectionMapper : MappingResolver<SequenceHostState, DataSection>
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Map(SequenceHostState sourceInstance, ref DataSection targetInstance)
         {
             targetInstance.DataSectionItems = new List<DataSectionItem>();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using System.Runtime.CompilerServices;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.ProgramSection;
 using Dravevio.NextGenAP.Controls.Io.StateProvider.Entities;
@@ -11,7 +10,6 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.Converters.UiToBi
     [Export(typeof(IMappingResolver<SequenceHostState, ProgramSection>))]
     public class SequenceHostStateToProgramSectionMapper : MappingResolver<SequenceHostState, ProgramSection>
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Map(SequenceHostState sourceInstance, ref ProgramSection targetInstance)
         {
             var connectedIos = Properties[BinaryProcessor.ValueIoAddressesNextStart] as Dictionary<IoState, uint>;
