@@ -9,7 +9,6 @@ using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.Extra
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.ProgramSection;
 using Dravevio.NextGenAP.Controls.Io.StateProvider;
 using Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO;
-using StringWriter = Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.BinaryIO.String32AppendBinaryWriter;
 
 namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 {
@@ -86,7 +85,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 
             using (var memoryStream = new MemoryStream())
             {
-                using (BinaryWriter stream = BitConverter.IsLittleEndian ? new StringWriter(memoryStream) : (BinaryWriter)new LittleEndianBinaryWriter(memoryStream))
+                using (BinaryWriter stream = BitConverter.IsLittleEndian ? new String32AppendBinaryWriter(memoryStream) : (BinaryWriter)new LittleEndianBinaryWriter(memoryStream))
                 {
                     ProgramInfo.WriteToFile(stream);
                     ProgramSection.WriteToFile(stream, writeMode);
@@ -116,7 +115,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 
             using (var memoryStream = new MemoryStream())
             {
-                using (BinaryWriter stream = BitConverter.IsLittleEndian ? new StringWriter(memoryStream) : (BinaryWriter)new LittleEndianBinaryWriter(memoryStream))
+                using (BinaryWriter stream = BitConverter.IsLittleEndian ? new String32AppendBinaryWriter(memoryStream) : (BinaryWriter)new LittleEndianBinaryWriter(memoryStream))
                 {
                     ProgramInfo.WriteToFile(stream);
                     ProgramSection.WriteToFile(stream, writeMode);
@@ -141,7 +140,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider
 
             using (var memoryStream = new MemoryStream())
             {
-                using (BinaryWriter stream = BitConverter.IsLittleEndian ? new StringWriter(memoryStream) : (BinaryWriter)new LittleEndianBinaryWriter(memoryStream))
+                using (BinaryWriter stream = BitConverter.IsLittleEndian ? new String32AppendBinaryWriter(memoryStream) : (BinaryWriter)new LittleEndianBinaryWriter(memoryStream))
                 {
                     DataSection.WriteToFile(stream);
                     sizeInBytes = (int)memoryStream.Position;
