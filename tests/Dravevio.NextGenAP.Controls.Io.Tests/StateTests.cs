@@ -34,6 +34,9 @@ public class StateTests
         original.ConnectionFactory.ArrowPositions.Add(new Point(11, 12));
         var standAlone = Diagrams.Element<ParameterBooleanIoElement>("P1", labelHeader: "Alone");
         original.Items.OfType<SequenceStateElement>().Last().DiagramHost.Items.Add(standAlone);
+        var originalOutput = (BaseBlockIoElement)baseHost.Items.OfType<BlockElement>().Last().OutputPlaceholder.IoElement;
+        originalOutput.DiagramOutputPlaceholder.X = 30;
+        originalOutput.DiagramOutputPlaceholder.IoElement.X = 40;
         var provider = new DiagramStateProvider();
 
         var state = provider.GetSequenceHostState(original);
@@ -53,7 +56,7 @@ public class StateTests
         Assert.Equal(("-2.5", "Speed", "rpm"), (numeric.GetStringValue(), numeric.LabelHeader, numeric.LabelContent));
         Assert.Equal(Diagrams.ParameterAddress, blocks[1].InputPlaceholders[1].IoElement.ParameterAddress);
         var output = (ParameterNumericDiagramOutput)((BaseBlockIoElement)blocks[1].OutputPlaceholder.IoElement).DiagramOutputPlaceholder.IoElement;
-        Assert.Equal((Diagrams.OutputParameterAddress, "Out", "torque"), (output.ParameterAddress, output.LabelHeader, output.LabelContent));
+        Assert.Equal((Diagrams.OutputParameterAddress, "Out", "torque", 40.0), (output.ParameterAddress, output.LabelHeader, output.LabelContent, output.X));
 
         var restoredConnection = restoredBase.DiagramHost.Items.OfType<DiagramHostConnectionElement>().Single();
         Assert.Equal((blocks[0].OutputPlaceholder, blocks[1].InputPlaceholders[2]), (restoredConnection.OutputElement, restoredConnection.InputElement));

@@ -902,6 +902,8 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
             }
 
             placeholder.SetId(new Guid(placeholderState.Id));
+            placeholder.X = placeholderState.X;
+            placeholder.Y = placeholderState.Y;
 
             if (ioPlaceholder != null)
             {
@@ -943,8 +945,8 @@ namespace Dravevio.NextGenAP.Controls.Io.StateProvider
             outputElement.SetId(new Guid(ioState.Id));
             outputElement.DisplayName = ioState.DisplayName;
             outputElement.ShortName = ioState.ShortName;
-            outputElement.X = placeholderState.X;
-            outputElement.Y = placeholderState.Y;
+            outputElement.X = ioState.X;
+            outputElement.Y = ioState.Y;
             outputElement.IoElementIdentifier = ioState.IoElementIdentifier;
             outputElement.ParameterAddress = ioState.ParameterAddress;
             outputElement.ParameterAddressType = ioState.ParameterAddressType;
