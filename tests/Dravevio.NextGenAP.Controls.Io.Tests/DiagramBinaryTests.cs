@@ -111,6 +111,7 @@ public class DiagramBinaryTests
     [InlineData("1.25", 125, 2)]
     [InlineData("-0.5", -5, 1)]
     [InlineData("True", 1, 0)]
+    [InlineData("", 0, 0)]
     public void WritesConstantsAsIntegerAndDecimals(string value, int expected, int decimals)
     {
         var constant = new Constant();

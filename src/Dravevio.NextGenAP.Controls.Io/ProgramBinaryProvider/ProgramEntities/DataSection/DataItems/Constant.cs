@@ -24,6 +24,10 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.D
             {
                 SetValue(boolOutput ? 1 : 0);
             }
+            else
+            {
+                SetValue(value);
+            }
 
             Padding = 0;
         }
