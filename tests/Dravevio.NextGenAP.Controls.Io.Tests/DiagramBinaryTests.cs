@@ -120,6 +120,24 @@ public class DiagramBinaryTests
     }
 
     [Fact]
+    public void ReadsTheOutputValueOfABlockAsAFloat()
+    {
+        var stream = new MemoryStream();
+        var writer = new BinaryWriter(stream);
+        writer.Write((ushort)10);
+        writer.Write((ushort)BlockContainer.BlockTypes.Numeric);
+        writer.Write(1u);
+        writer.Write(2.5f);
+        writer.Write(0u);
+        stream.Position = 0;
+
+        var container = new BlockContainer();
+        container.Parse(new BinaryReader(stream));
+
+        Assert.Equal(2.5f, container.OutputVal);
+    }
+
+    [Fact]
     public void LeavesOutUnaddressedParametersSharesConstantsAndWritesHistoryInputs()
     {
         var history = Diagrams.Input<AnalogInputPlaceholder>(Diagrams.Element<ConstantNumericIoElement>("H", "4"));

@@ -272,7 +272,7 @@ namespace Dravevio.NextGenAP.Controls.Io.ProgramBinaryProvider.ProgramEntities.P
       }
 
       ExecutionId = reader.ReadUInt32();
-      OutputVal = reader.ReadUInt32();
+      OutputVal = reader.ReadSingle();
 
       if (BitConverter.IsLittleEndian)
       {
